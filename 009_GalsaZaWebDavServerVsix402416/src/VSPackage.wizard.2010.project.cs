@@ -200,7 +200,9 @@ namespace GalsaZa.WebDav.Server.Vsix4_0_2416
                     // Registry roots for version 14.0 of the IDE use a wizard folder under
                     // InstallPath; other versions read a path stored under the product version
                     // name.
-                    if (ApplicationRegistryRoot.Name.IndexOf("14.0") != -1)
+                    if (regkeyHklm == null)
+                        installPath = null;
+                    else if (ApplicationRegistryRoot.Name.IndexOf("14.0") != -1)
                         installPath = ((string)regkeyHklm.GetValue("InstallPath")) + @"v4.0.2416\VSWizard14"; 
                     else
                         installPath = (string) regkeyHklm.GetValue("4.0.2416");

@@ -3,6 +3,7 @@
 // replacement holds only what the project's packages call: a package sited on a service provider,
 // menu commands with a status query, the registration attributes and VSConstants.
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.Design;
 using Microsoft.Win32;
 
@@ -28,7 +29,7 @@ namespace Microsoft.VisualStudio.Shell
         {
             site = serviceProvider;
             globalProvider = serviceProvider;
-            menuService = new OleMenuCommandService(this);
+            menuService = new OleMenuCommandService();
             Initialize();
             return VSConstants.S_OK;
         }
@@ -66,10 +67,14 @@ namespace Microsoft.VisualStudio.Shell
         }
     }
 
-    public class OleMenuCommandService : MenuCommandService
+    /// <summary>The package's menu commands, which the host queries and invokes.</summary>
+    public class OleMenuCommandService
     {
-        public OleMenuCommandService(IServiceProvider serviceProvider) : base(serviceProvider)
+        public List<MenuCommand> Commands { get; } = new List<MenuCommand>();
+
+        public void AddCommand(MenuCommand command)
         {
+            Commands.Add(command);
         }
     }
 
