@@ -81,24 +81,35 @@ namespace Backend.Tests
             };
             string webApplication = Projects.WebApplication("System.Web");
             string console = Projects.CSharp(null);
+            object[] installed;
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(Projects.EngineKey))
+                installed = packages.Select(p => key.GetValue(p.Item2)).ToArray();
             Projects.SetInstallFolder("placeholder", "/nowhere");
-            foreach (var package in packages)
+            try
             {
-                Dialogs.Messages.Clear();
-                Projects.SetInstallFolder(package.Item2, null);
-                Projects.OnUiThread(() => SitedCommand(package.Item1, webApplication).Invoke());
-                Projects.SetInstallFolder(package.Item2, Projects.NewFolder());
-                Projects.OnUiThread(() => SitedCommand(package.Item1, webApplication).Invoke());
-                Projects.OnUiThread(() => SitedCommand(package.Item1, console).Invoke());
-                Projects.SetInstallFolder(package.Item2, null);
+                foreach (var package in packages)
+                {
+                    Dialogs.Messages.Clear();
+                    Projects.SetInstallFolder(package.Item2, null);
+                    Projects.OnUiThread(() => SitedCommand(package.Item1, webApplication).Invoke());
+                    Projects.SetInstallFolder(package.Item2, Projects.NewFolder());
+                    Projects.OnUiThread(() => SitedCommand(package.Item1, webApplication).Invoke());
+                    Projects.OnUiThread(() => SitedCommand(package.Item1, console).Invoke());
+                    Projects.SetInstallFolder(package.Item2, null);
 
-                Assert.Equal(3, Dialogs.Messages.Count);
-                Assert.Contains("Registry record cannot be found: HKLM\\" + Projects.EngineKey + " key: " + package.Item2, Dialogs.Messages[0]);
-                Assert.Contains("Probably GalsaZa WebDAV Server Engine v" + package.Item2 + " was uninstalled", Dialogs.Messages[1]);
-                Assert.Contains("WebDAV", Dialogs.Messages[2]);
-                Assert.DoesNotContain("Exception", Dialogs.Messages[2]);
+                    Assert.Equal(3, Dialogs.Messages.Count);
+                    Assert.Contains("Registry record cannot be found: HKLM\\" + Projects.EngineKey + " key: " + package.Item2, Dialogs.Messages[0]);
+                    Assert.Contains("Probably GalsaZa WebDAV Server Engine v" + package.Item2 + " was uninstalled", Dialogs.Messages[1]);
+                    Assert.Contains("WebDAV", Dialogs.Messages[2]);
+                    Assert.DoesNotContain("Exception", Dialogs.Messages[2]);
+                }
             }
-            Projects.SetInstallFolder("placeholder", null);
+            finally
+            {
+                Projects.SetInstallFolder("placeholder", null);
+                for (int i = 0; i < packages.Length; i++)
+                    Projects.SetInstallFolder(packages[i].Item2, (string)installed[i]);
+            }
         }
 
         [Fact]

@@ -33,7 +33,9 @@ namespace Backend.Tests
                 (typeGuids == null ? "" : "<ProjectTypeGuids>" + typeGuids + "</ProjectTypeGuids>\n") +
                 "<TargetFrameworkVersion>v4.0</TargetFrameworkVersion>\n</PropertyGroup>\n<ItemGroup>\n<Reference Include=\"System\" />\n" +
                 string.Concat(Array.ConvertAll(references, r => "<Reference Include=\"" + r + "\" />\n")) +
-                "</ItemGroup>\n<ItemGroup>\n<Content Include=\"Web.config\" />\n</ItemGroup>\n</Project>\n");
+                "</ItemGroup>\n<ItemGroup>\n<Content Include=\"Web.config\" />\n</ItemGroup>\n" +
+                "<ProjectExtensions><VisualStudio><FlavorProperties><WebProjectProperties><DevelopmentServerPort>8080</DevelopmentServerPort>" +
+                "</WebProjectProperties></FlavorProperties></VisualStudio></ProjectExtensions>\n</Project>\n");
             return folder;
         }
 
@@ -55,7 +57,7 @@ namespace Backend.Tests
             return folder;
         }
 
-        /// <summary>Runs the action on a thread of its own whose message boxes are captured.</summary>
+        /// <summary>Runs the action on a thread of its own, with its message boxes captured.</summary>
         public static void OnUiThread(Action action)
         {
             Exception error = null;

@@ -51,7 +51,8 @@ namespace VisualStudio.StandIn
                 Default("WebApplication.UseIIS", false);
                 Default("WebApplication.AutoAssignPort", true);
                 Default("WebApplication.DevelopmentServerPort", 0);
-                Default("WebApplication.DevelopmentServerCommandLine", "");
+                Default("WebApplication.DevelopmentServerCommandLine", (bool)properties["WebApplication.UseIIS"] ? ""
+                    : "WebDev.WebServer40.exe /port:" + properties["WebApplication.DevelopmentServerPort"] + " /path:\"" + folder + "\" /vpath:\"/\"");
                 Default("TargetFrameworkVersion", "v4.0");
                 properties["TargetFrameworkMoniker"] = ".NETFramework,Version=" + properties["TargetFrameworkVersion"];
                 projectObject = StandIn.For<VSProject>(new ObjectOf<VSLangProj.References>(References));
@@ -227,6 +228,10 @@ namespace VisualStudio.StandIn
             }
 
             public T References => StandIn.For<T>(list);
+
+            public void Refresh()
+            {
+            }
         }
 
         public class Named
@@ -328,6 +333,12 @@ namespace VisualStudio.StandIn
             public string get_FileNames(short index)
             {
                 return path;
+            }
+
+            /// <summary>Visual Studio opens the item in an editor; there is none here.</summary>
+            public Window Open(string ViewKind)
+            {
+                return null;
             }
         }
     }

@@ -5,44 +5,86 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Microsoft.VisualStudio.Shell;
 
 namespace VisualStudio.StandIn
 {
-    /// <summary>Prints and closes the message boxes the code shows on the watching thread; other forms go to OnForm.</summary>
+    /// <summary>
+    /// Prints and closes the message boxes the code shows; other forms go to OnForm. A background
+    /// thread looks at the open forms and posts to each, so a nested modal loop runs it too.
+    /// </summary>
     public static class Dialogs
     {
-        [ThreadStatic]
-        private static Timer timer;
+        private static readonly HashSet<Form> pending = new HashSet<Form>();
+        private static Thread watcher;
 
         public static List<string> Messages { get; } = new List<string>();
         public static Action<Form> OnForm { get; set; }
 
         public static void Watch()
         {
-            if (timer != null)
-                return;
-            timer = new Timer { Interval = 50 };
-            timer.Tick += (sender, e) => Poll();
-            timer.Start();
+            lock (pending)
+            {
+                if (watcher != null)
+                    return;
+                watcher = new Thread(Poll) { IsBackground = true };
+                watcher.Start();
+            }
         }
 
         private static void Poll()
         {
-            foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+            while (true)
             {
-                if (form.GetType().Name == "MessageBoxForm")
+                Thread.Sleep(50);
+                Form[] forms;
+                try
                 {
-                    string text = (string)form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-                    Messages.Add(form.Text + ": " + text);
-                    Console.WriteLine("[message box] " + form.Text + ": " + text);
-                    form.Close();
+                    forms = Application.OpenForms.Cast<Form>().ToArray();
                 }
-                else
+                catch (Exception)
                 {
-                    OnForm?.Invoke(form);
+                    continue;
                 }
+                foreach (Form form in forms.Where(f => f.IsHandleCreated))
+                {
+                    lock (pending)
+                    {
+                        if (!pending.Add(form))
+                            continue;
+                    }
+                    try
+                    {
+                        form.BeginInvoke((Action)(() =>
+                        {
+                            try { Handle(form); }
+                            finally { lock (pending) pending.Remove(form); }
+                        }));
+                    }
+                    catch (Exception)
+                    {
+                        lock (pending) pending.Remove(form);
+                    }
+                }
+            }
+        }
+
+        private static void Handle(Form form)
+        {
+            if (form.IsDisposed)
+                return;
+            if (form.GetType().Name == "MessageBoxForm")
+            {
+                string text = (string)form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                Messages.Add(form.Text + ": " + text);
+                Console.WriteLine("[message box] " + form.Text + ": " + text);
+                form.Close();
+            }
+            else
+            {
+                OnForm?.Invoke(form);
             }
         }
     }

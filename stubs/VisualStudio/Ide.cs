@@ -3,7 +3,9 @@
 // over projects on disk.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text;
 using System.Runtime.InteropServices;
 using EnvDTE;
 using EnvDTE80;
@@ -32,6 +34,7 @@ namespace VisualStudio.StandIn
         public List<DiskProject> Projects { get; } = new List<DiskProject>();
         public DiskProject Selected { get; set; }
         public string SolutionFullName { get; set; } = "";
+        public bool SolutionIsAttached { get; set; }
         public Dictionary<string, List<MenuItem>> Menus { get; } = new Dictionary<string, List<MenuItem>>();
         public List<NamedCommand> NamedCommands { get; } = new List<NamedCommand>();
 
@@ -113,6 +116,40 @@ namespace VisualStudio.StandIn
             public string FullName => ide.SolutionFullName;
             public Projects Projects => StandIn.For<Projects>(new ProjectList(ide.Projects));
             public SolutionBuild SolutionBuild => StandIn.For<SolutionBuild>(new ProjectList(new List<DiskProject>()));
+
+            /// <summary>Creates an empty solution file in Destination.</summary>
+            public void Create(string Destination, string Name)
+            {
+                ide.SolutionFullName = Path.Combine(Destination, Name.EndsWith(".sln") ? Name : Name + ".sln");
+                Write(ide.SolutionFullName);
+            }
+
+            /// <summary>Opens the project in the solution; fails as Visual Studio does while the solution is attached.</summary>
+            public Project AddFromFile(string FileName, bool Exclusive)
+            {
+                if (ide.SolutionIsAttached)
+                    throw new COMException("The solution is attached: its projects cannot change.", E_FAIL);
+                DiskProject project = new DiskProject(ide, Path.GetDirectoryName(FileName));
+                ide.Projects.Add(project);
+                if (ide.SolutionFullName.Length > 0)
+                    Write(ide.SolutionFullName);
+                return project.Project;
+            }
+
+            public void SaveAs(string FileName)
+            {
+                ide.SolutionFullName = FileName;
+                Write(FileName);
+            }
+
+            private void Write(string file)
+            {
+                StringBuilder text = new StringBuilder("Microsoft Visual Studio Solution File, Format Version 12.00" + Environment.NewLine);
+                foreach (DiskProject project in ide.Projects)
+                    text.AppendLine("Project(\"" + project.Kind + "\") = \"" + project.Name + "\", \"" + project.FullName + "\", \"{" + Guid.NewGuid().ToString().ToUpper() + "}\"")
+                        .AppendLine("EndProject");
+                File.WriteAllText(file, text.AppendLine("Global").AppendLine("EndGlobal").ToString());
+            }
         }
 
         public class ProjectList

@@ -7,6 +7,8 @@ using System.Drawing;
 using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
+using GalsaZa.WebDAV.Server.Wizard31869.Forms;
+using GalsaZa.WebDAV.Server.Wizard31869.StepControl;
 
 namespace GalsaZa.WebDAV.Server.Wizard305200.Forms
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using System.IO;
 
 using GalsaZa.WebDav.Server.SampleGenerator;
+using GalsaZa.WebDAV.Server.Wizard31869;
 using EnvDTE;
 using VSLangProj;
 using VsWebSite;

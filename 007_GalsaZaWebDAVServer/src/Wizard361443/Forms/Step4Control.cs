@@ -7,7 +7,8 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
-using GalsaZa.WebDav.Server.SampleGenerator361443;
+using GalsaZa.WebDav.Server.SampleGenerator;
+using GalsaZa.WebDAV.Server.Wizard31869.Forms;
 
 namespace GalsaZa.WebDAV.Server.Wizard361443.Forms
 {

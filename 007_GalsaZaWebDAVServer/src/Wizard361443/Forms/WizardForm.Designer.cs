@@ -1,3 +1,5 @@
+using GalsaZa.WebDAV.Server.Wizard4_0_2416;
+
 namespace GalsaZa.WebDAV.Server.Wizard361443.Forms
 {
     partial class WizardForm

@@ -8,13 +8,15 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using EnvDTE;
-using GalsaZa.WebDav.Server.SampleGenerator361443;
+using GalsaZa.WebDav.Server.SampleGenerator;
 using GalsaZa.WebDAV.Server.Wizard361443.Forms.Views;
 using GalsaZa.WebDAV.Server.Wizard361443.Generator;
 using System.Linq;
 using System.IO;
-using GalsaZa.WebDav.Server.SampleGenerator361443.SolutionSettings;
 using Process = System.Diagnostics.Process;
+using Thread = System.Threading.Thread;
+using GalsaZa.WebDAV.Server.Wizard31869.Forms;
+using GalsaZa.WebDAV.Server.Wizard31869.StepControl;
 
 namespace GalsaZa.WebDAV.Server.Wizard361443.Forms
 {

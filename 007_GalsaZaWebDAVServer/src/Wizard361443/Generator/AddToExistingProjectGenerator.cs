@@ -6,7 +6,9 @@ using EnvDTE;
 using System.Xml;
 using GalsaZa.WebDAV.Server.Wizard361443.Forms;
 using System.Windows.Forms;
-using GalsaZa.WebDav.Server.SampleGenerator361443;
+using GalsaZa.WebDav.Server.SampleGenerator;
+using GalsaZa.WebDAV.Server.Wizard31869;
+using GalsaZa.WebDAV.Server.Wizard31869.StepControl;
 
 namespace GalsaZa.WebDAV.Server.Wizard361443.Generator
 {

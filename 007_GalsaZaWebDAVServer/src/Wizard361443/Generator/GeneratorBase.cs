@@ -1,6 +1,6 @@
 using System;
 using EnvDTE;
-using GalsaZa.WebDav.Server.SampleGenerator361443;
+using GalsaZa.WebDav.Server.SampleGenerator;
 
 namespace GalsaZa.WebDAV.Server.Wizard361443.Generator
 {

@@ -3,7 +3,8 @@ using System.Text;
 using System.IO;
 using EnvDTE;
 using GalsaZa.WebDAV.Server.Wizard361443.Forms;
-using GalsaZa.WebDav.Server.SampleGenerator361443;
+using GalsaZa.WebDav.Server.SampleGenerator;
+using GalsaZa.WebDAV.Server.Wizard31869.StepControl;
 
 namespace GalsaZa.WebDAV.Server.Wizard361443.Generator
 {

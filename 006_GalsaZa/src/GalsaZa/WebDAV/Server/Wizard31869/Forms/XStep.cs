@@ -72,5 +72,13 @@ namespace GalsaZa.WebDAV.Server.Wizard31869.Forms
         public virtual void Entering()
         {
         }
+
+        /// <summary>
+        /// Called with the wizard's buttons each time the form moves on to this step, so the step may change them.
+        /// Override in derieved class if necessary.
+        /// </summary>
+        public virtual void SetButtons(Button back, Button next, Button cancel)
+        {
+        }
     }
 }

@@ -10,6 +10,7 @@ using VSLangProj;
 
 using GalsaZa.WebDav.Server.SampleGenerator;
 using GalsaZa.WebDAV.Server.Wizard31869.Forms;
+using GalsaZa.WebDAV.Server.Wizard31869.StepControl;
 
 
 namespace GalsaZa.WebDAV.Server.Wizard31869.Generator

@@ -8,6 +8,7 @@ using EnvDTE;
 
 using GalsaZa.WebDav.Server.SampleGenerator;
 using GalsaZa.WebDAV.Server.Wizard31869.Forms;
+using GalsaZa.WebDAV.Server.Wizard31869.StepControl;
 
 namespace GalsaZa.WebDAV.Server.Wizard31869.Generator
 {

@@ -4,6 +4,8 @@ namespace VsWebSite
     public interface VSWebSite
     {
         AssemblyReferences References { get; }
+
+        void Refresh();
     }
 
     public interface AssemblyReferences

@@ -1,0 +1,271 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using GalsaZa.WebDav.Server.SampleGenerator;
+using GalsaZa.WebDAV.Server.Wizard31869;
+using GalsaZa.WebDAV.Server.Wizard31869.Forms;
+using GalsaZa.WebDAV.Server.Wizard31869.Generator;
+using GalsaZa.WebDAV.Server.Wizard31869.StepControl;
+using VisualStudio.StandIn;
+using Xunit;
+
+namespace Backend.Tests
+{
+    /// <summary>The wizard's forms, steps and generators on stand-in projects, behind the licence check: with a licence string.</summary>
+    public class WizardTests
+    {
+        public static readonly string Engine = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(WizardTests).Assembly.Location),
+            "..", "..", "..", "stubs", "GalsaZa.WebDAV.Server", "bin", "Debug", "GalsaZa.WebDAV.Server.dll"));
+
+        /// <summary>Points the generator at the engine stand-in and the sample model of this checkout.</summary>
+        private static T Installed<T>(T generator) where T : GeneratorBase
+        {
+            generator.Params.PathToGalsaZaWebDavDll = Engine;
+            generator.Params.SampleModelPath = TemplateProcessorTests.SampleModel;
+            return generator;
+        }
+
+        private static T Find<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true).Single();
+        }
+
+        /// <summary>
+        /// Shows a wizard form and clicks through it: Next while it is there, else Close. onStep sees
+        /// each step as it is shown and returns false when it moved the form itself.
+        /// </summary>
+        public static List<Xstep> Walk(Form wizard, Func<Xstep, bool> onStep = null)
+        {
+            var steps = new List<Xstep>();
+            Panel views = Find<SplitContainer>(wizard, "splitContainerVertical").Panel2;
+            views.ControlAdded += (sender, e) => e.Control.VisibleChanged += delegate
+            {
+                if (e.Control.Visible && e.Control != steps.LastOrDefault())
+                    steps.Add((Xstep)e.Control);
+            };
+            Projects.OnUiThread(() =>
+            {
+                Xstep last = null;
+                Dialogs.OnForm = form =>
+                {
+                    if (form != wizard || !form.Visible)
+                        return;
+                    Xstep step = views.Controls.OfType<Xstep>().FirstOrDefault(s => s.Visible);
+                    if (step != last)
+                    {
+                        last = step;
+                        if (onStep != null && !onStep(step))
+                            return;
+                    }
+                    Button next = Find<Button>(form, "btnNext"), cancel = Find<Button>(form, "btnCancel");
+                    (next.Enabled && next.Visible ? next : cancel).PerformClick();
+                };
+                wizard.ShowDialog();
+                Dialogs.OnForm = null;
+            });
+            return steps;
+        }
+
+        private static string FinalText(List<Xstep> steps)
+        {
+            return steps.OfType<StepFinal>().Single().Controls.OfType<RichTextBox>().Single().Text;
+        }
+
+        [Fact]
+        public void WizardWalksItsStepsAndGeneratesIntoAWebApplicationWithTheChosenStartAction()
+        {
+            DiskProject project = new Ide("11.0").Open(Projects.WebApplication("System.Web"));
+            WizardForm wizard = new WizardForm { ProjectFile = project.Project.GetFullPath(), Project = project.Project };
+            wizard.Generator = Installed(new AddToExistingProjectGenerator(project.Project, "licence-text"));
+            bool wentBack = false;
+
+            List<Xstep> steps = Walk(wizard, step =>
+            {
+                if (step is Step2Control && !wentBack)
+                {
+                    wentBack = true;
+                    Find<Button>(wizard, "btnBack").PerformClick();
+                    return false;
+                }
+                if (step is StartAction)
+                {
+                    step.Entering();
+                    Find<RadioButton>(step, "rbNetworkPlace").Checked = true;
+                    Find<TextBox>(step, "tbPort").Text = "8081";
+                }
+                return true;
+            });
+
+            Assert.Equal(new[] { "StepAspNetControl", "Step1Control", "Step2Control", "Step1Control", "Step2Control", "DeltaVOptionsControl",
+                "Step3Control", "Step4Control", "StartAction", "StepFinal" }, steps.Select(s => s.GetType().Name));
+            Assert.Equal(EnvDTE.wizardResult.wizardResultSuccess, wizard.Result);
+            Assert.Contains("GalsaZa.WebDAV.Server", project.References.Names);
+            Assert.Equal(2, project.Property("WebApplication.DebugStartAction"));
+            Assert.Contains("OpenWebDAVFolder.wsf\" \"\\\\localhost@8080\\DavWWWRoot\\DAV\\\"", (string)project.Property("WebApplication.StartCmdLineArguments"));
+            Assert.Equal(8081, project.Property("WebApplication.DevelopmentServerPort"));
+            string projectFile = File.ReadAllText(project.FullName);
+            Assert.Contains("<HintPath>" + Engine + "</HintPath>", projectFile);
+            Assert.Contains(@"<Compile Include=""WebDAVServerImpl\DavHandler.cs"" />", projectFile);
+            Assert.Contains("<AutoAssignPort>false</AutoAssignPort>", projectFile);
+            Assert.Contains("Created ", FinalText(steps));
+        }
+
+        [Fact]
+        public void GenerationIntoAWebSiteCopiesTheEngineIntoBinAndSetsTheStartPage()
+        {
+            Ide ide = new Ide("11.0");
+            DiskProject site = ide.Open(Projects.WebSite(false));
+            var generator = Installed(new AddToExistingProjectGenerator(site.Project, "licence-text"));
+            generator.Params.OpenWebDAVFolder = true;
+            generator.Params.ACL = true;
+            generator.Params.Storage = StorageType.ActiveDirectory;
+            var log = new List<string>();
+            Projects.OnUiThread(() =>
+            {
+                StepFinal final = new StepFinal(new Uri("http://help.example/"));
+                IntPtr handle = final.Handle;
+                Assert.True(generator.Generate(log.Add, final));
+            });
+
+            string folder = site.FullName;
+            Assert.True(File.Exists(Path.Combine(folder, "App_Code", "WebDAVServerImpl", "DavHandler.cs")));
+            Assert.True(File.Exists(Path.Combine(folder, "bin", "GalsaZa.WebDAV.Server.dll")));
+            Assert.Contains("System.DirectoryServices.AccountManagement", site.References.Names);
+            Assert.Equal(1, site.Property("StartAction"));
+            Assert.Equal("DAV/", site.Property("StartPage"));
+            Assert.Contains("Setting Web Site Start Action", log);
+            Assert.True(AddToExistingProjectGenerator.IsWebDavAlreadyAdded(site.Project));
+        }
+
+        [Fact]
+        public void FailedGenerationShowsItsErrorInTheFinalStepAndRollsBack()
+        {
+            DiskProject project = new Ide("11.0").Open(Projects.WebApplication("System.Web"));
+            string webConfig = Path.Combine(Path.GetDirectoryName(project.FullName), "Web.config");
+            File.WriteAllText(webConfig, "<configuration><system.web>");
+            string[] before = Directory.GetFileSystemEntries(Path.GetDirectoryName(project.FullName), "*", SearchOption.AllDirectories);
+            WizardForm wizard = new WizardForm { ProjectFile = project.Project.GetFullPath(), Project = project.Project };
+            wizard.Generator = Installed(new AddToExistingProjectGenerator(project.Project, "licence-text"));
+            Dialogs.Messages.Clear();
+
+            List<Xstep> steps = Walk(wizard);
+
+            Assert.Equal(EnvDTE.wizardResult.wizardResultFailure, wizard.Result);
+            string final = FinalText(steps);
+            Assert.Contains("Deleted ", final);
+            Assert.Contains("=============== ERROR ===============", final);
+            Assert.Single(Dialogs.Messages, m => m.StartsWith(WizardForm.FormHeader));
+            Assert.Equal(before, Directory.GetFileSystemEntries(Path.GetDirectoryName(project.FullName), "*", SearchOption.AllDirectories));
+            Assert.DoesNotContain("GalsaZa.WebDAV.Server", project.References.Names);
+        }
+    
+        [Fact]
+        public void NewProjectGeneratorsCreateTheSolutionOrWriteTheProjectIntoIt()
+        {
+            Ide ide = new Ide("11.0");
+            string folder = Path.Combine(Projects.NewFolder(), "DavShop");
+            var generator = Installed(new NewProjectGenerator(ide.Dte, "DavShop", folder, "Shop", "4.0", "licence-text"));
+            Projects.OnUiThread(() =>
+            {
+                StepFinal final = new StepFinal(new Uri("http://help.example/"));
+                IntPtr handle = final.Handle;
+                Assert.True(generator.Generate(s => { }, final));
+            });
+
+            Assert.Equal(Path.Combine(Path.GetDirectoryName(folder), "Shop.sln"), ide.SolutionFullName);
+            Assert.Equal(Path.Combine(folder, "DavShop.csproj"), ide.Projects.Single().FullName);
+            string[] project = File.ReadAllLines(Path.Combine(folder, "DavShop.csproj"));
+            int csharpTargets = Array.FindIndex(project, l => l.Contains("Microsoft.CSharp.targets"));
+            Assert.Contains("Microsoft.Common.props", project[Array.FindIndex(project, l => l.Contains("<Project ToolsVersion=\"4.0\"")) + 1]);
+            Assert.Contains("<VSToolsPath", project[csharpTargets - 2]);
+            Assert.Contains("$(VSToolsPath)\\WebApplications\\Microsoft.WebApplication.targets", project[csharpTargets + 1]);
+            Assert.Contains(project, l => l.Contains("v10.0\\WebApplications\\Microsoft.WebApplication.targets\" Condition=\"false\" />"));
+            Assert.Equal("</Project>", project.Last());
+
+            Ide attached = new Ide("12.0") { SolutionIsAttached = true };
+            attached.Dte.Solution.Create(Projects.NewFolder(), "Open.sln");
+            attached.Open(Projects.WebApplication("System.Web"));
+            string listener = Path.Combine(Projects.NewFolder(), "DavCal");
+            var calendar = new GalsaZa.WebDAV.Server.Wizard361443.Generator.NewProjectGenerator(attached.Dte, "DavCal", listener, "Cal", "4.5", "licence-text", false, true);
+            calendar.Params.PathToGalsaZaWebDavDll = Engine;
+            calendar.Params.SampleModelPath = TemplateProcessorTests.SampleModel;
+            Assert.True(calendar.Generate(s => { }, null));
+
+            string solution = File.ReadAllText(attached.SolutionFullName);
+            Assert.Equal(Path.Combine(Path.GetDirectoryName(listener), "Cal.sln"), attached.SolutionFullName);
+            Assert.Matches("Project\\(\"{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}\"\\) = \"DavCal\", \"[/\\\\]?DavCal[/\\\\]DavCal.csproj\"", solution);
+            Assert.Contains("GlobalSection(ProjectConfigurationPlatforms) = postSolution", solution);
+            Assert.True(File.Exists(Path.Combine(listener, "CalendarFolder.cs")));
+            Assert.Equal(1, attached.Projects.First().Property("WebApplication.DebugStartAction"));
+        }
+
+        [Fact]
+        public void StepsKeepTheUserOnInvalidInput()
+        {
+            DiskProject project = new Ide("11.0").Open(Projects.WebApplication("System.Web"));
+            ProcessingParams p = new ProcessingParams();
+            string used = Projects.NewFolder();
+            File.WriteAllText(Path.Combine(used, "kept.txt"), "");
+            var results = new List<bool>();
+            Dialogs.Messages.Clear();
+            Projects.OnUiThread(() =>
+            {
+                Func<Xstep, string, bool> enter = (step, text) =>
+                {
+                    step.Controls.OfType<TextBox>().First().Text = text;
+                    return step.SetSettings();
+                };
+                var folder = new StepAspNetControl(p, project.Project, new Uri("http://help.example/"));
+                results.Add(enter(folder, ""));
+                results.Add(enter(folder, "a/b"));
+                results.Add(enter(folder, "files"));
+                var storage = new Step1Control(p, Path.GetDirectoryName(project.FullName), new Uri("http://help.example/"));
+                results.Add(enter(storage, "relative\\folder"));
+                results.Add(enter(storage, used));
+                storage.Controls.OfType<RadioButton>().Single(rb => (StorageType)rb.Tag == StorageType.FileAndFolder).Checked = true;
+                results.Add(enter(storage, Path.Combine(used, "new")));
+                var listener = new GalsaZa.WebDAV.Server.Wizard361443.Forms.Views.StepListenerControl(p, new Uri("http://help.example/"));
+                results.Add(enter(listener, "70000"));
+                var busy = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+                busy.Start();
+                results.Add(enter(listener, ((System.Net.IPEndPoint)busy.LocalEndpoint).Port.ToString()));
+                busy.Stop();
+            });
+
+            Assert.Equal(new[] { false, false, true, false, false, true, false, false }, results);
+            Assert.Equal(6, Dialogs.Messages.Count);
+            Assert.Equal("/files/", p.DavUrlPrefix);
+            Assert.Equal("http://localhost:8080/files/", p.DavLocation);
+            Assert.Equal(StorageType.FileAndFolder, p.Storage);
+            Assert.Equal(Path.Combine(used, "new"), p.RepositoryPath);
+        }
+
+        [Fact]
+        public void OlderWizardFormsWalkTheirStepsAndGenerate()
+        {
+            DiskProject site = new Ide("11.0").Open(Projects.WebSite(false));
+            var older = new GalsaZa.WebDAV.Server.Wizard305200.Forms.WizardForm { ProjectFile = site.Project.GetFullPath(), Project = site.Project };
+            older.Generator = new GalsaZa.WebDAV.Server.Wizard305200.Generator.AddToExistingProjectGenerator(site.Project, "licence-text");
+            older.Generator.Params.PathToGalsaZaWebDavDll = Engine;
+            older.Generator.Params.SampleModelPath = TemplateProcessorTests.SampleModel;
+
+            Assert.Equal(new[] { "StepAspNetControl", "Step1Control", "Step2Control", "DeltaVOptionsControl", "Step3Control", "Step4Control", "StartAction" },
+                Walk(older).Select(s => s.GetType().Name));
+            Assert.Equal(EnvDTE.wizardResult.wizardResultSuccess, older.Result);
+            Assert.True(File.Exists(Path.Combine(site.FullName, "bin", "GalsaZa.WebDAV.Server.dll")));
+
+            DiskProject application = new Ide("11.0").Open(Projects.WebApplication("System.Web"));
+            var newer = new GalsaZa.WebDAV.Server.Wizard361443.Forms.WizardForm { ProjectFile = application.Project.GetFullPath(), Project = application.Project };
+            newer.Generator = new GalsaZa.WebDAV.Server.Wizard361443.Generator.AddToExistingProjectGenerator(application.Project, "licence-text");
+            newer.Generator.Params.PathToGalsaZaWebDavDll = Engine;
+            newer.Generator.Params.SampleModelPath = TemplateProcessorTests.SampleModel;
+
+            List<Xstep> steps = Walk(newer);
+            Assert.Equal(new[] { "StepFinal", "TweetControl" }, steps.Skip(steps.Count - 2).Select(s => s.GetType().Name));
+            Assert.Equal(EnvDTE.wizardResult.wizardResultSuccess, newer.Result);
+            Assert.Contains("GalsaZa.WebDAV.Server", application.References.Names);
+        }
+    }
+}
