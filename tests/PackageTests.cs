@@ -122,7 +122,7 @@ namespace Backend.Tests
 
             Ide unsorted = Example.Start(Projects.WebSite(false), "12.0", siblings);
             Example.Site(package.Assembly.Location, unsorted);
-            Assert.Equal(siblings, unsorted.Menus["Project"].Skip(3).Take(3).Select(i => i.Caption));
+            Assert.Equal(siblings, unsorted.Menus["Project"].Skip(2).Take(3).Select(i => i.Caption));
 
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(versionKey))
             {
@@ -133,7 +133,7 @@ namespace Backend.Tests
             Example.Site(package.Assembly.Location, sorted);
             foreach (string menu in new[] { "Project", "Web Project Folder" })
             {
-                var items = sorted.Menus[menu].Skip(3).Take(3).ToList();
+                var items = sorted.Menus[menu].Skip(2).Take(3).ToList();
                 Assert.Equal(siblings.OrderBy(s => s, StringComparer.Ordinal), items.Select(i => i.Caption));
                 Assert.Equal(new[] { true, false, false }, items.Select(i => i.BeginGroup));
             }

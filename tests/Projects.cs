@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Microsoft.Win32;
 using VisualStudio.StandIn;
@@ -14,6 +16,25 @@ namespace Backend.Tests
     {
         public const string EngineKey = @"SOFTWARE\GalsaZa\WebDAV Server Engine .NET";
         public const string WebApplicationGuids = "{349c5851-65df-11da-9384-00065b846f21};{fae04ec0-301f-11d3-bf4b-00c04f79efbc}";
+
+        public static readonly string Engine = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(Projects).Assembly.Location),
+            "..", "..", "..", "stubs", "GalsaZa.WebDAV.Server", "bin", "Debug", "GalsaZa.WebDAV.Server.dll"));
+
+        public static readonly string SampleModel =
+            Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(Projects).Assembly.Location), "..", "..", "..", "VSWizardSampleModel"));
+
+        /// <summary>
+        /// Points each wizard version's Config at the engine stand-in and the sample model of this
+        /// checkout, where an install has them two folders above the wizard assembly.
+        /// </summary>
+        public static void Install()
+        {
+            foreach (Type config in typeof(GalsaZa.WebDAV.Server.Wizard31869.Connect).Assembly.GetTypes().Where(t => t.Name == "Config"))
+            {
+                config.GetField("pathToGalsaZaWebDavDll", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Engine);
+                config.GetField("sampleModelPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, SampleModel);
+            }
+        }
 
         public static string NewFolder()
         {

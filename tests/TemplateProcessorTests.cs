@@ -9,9 +9,6 @@ namespace Backend.Tests
 {
     public class TemplateProcessorTests
     {
-        public static readonly string SampleModel =
-            Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(TemplateProcessorTests).Assembly.Location), "..", "..", "..", "VSWizardSampleModel"));
-
         private static ProcessingParams ForExistingProject(string folder)
         {
             return new ProcessingParams
@@ -20,7 +17,7 @@ namespace Backend.Tests
                 ProjectRootFolder = folder,
                 OutputDir = Path.Combine(folder, "WebDAVServerImpl"),
                 LogPath = Path.Combine(folder, "App_Data", "WebDav", "Logs"),
-                SampleModelPath = SampleModel,
+                SampleModelPath = Projects.SampleModel,
                 PathToGalsaZaWebDavDll = "/opt/engine/GalsaZa.WebDAV.Server.dll",
                 License = "licence-text",
                 DontGenerateProjectFiles = true,

@@ -16,15 +16,9 @@ namespace Backend.Tests
     /// <summary>The wizard's forms, steps and generators on stand-in projects, behind the licence check: with a licence string.</summary>
     public class WizardTests
     {
-        public static readonly string Engine = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(WizardTests).Assembly.Location),
-            "..", "..", "..", "stubs", "GalsaZa.WebDAV.Server", "bin", "Debug", "GalsaZa.WebDAV.Server.dll"));
-
-        /// <summary>Points the generator at the engine stand-in and the sample model of this checkout.</summary>
-        private static T Installed<T>(T generator) where T : GeneratorBase
+        static WizardTests()
         {
-            generator.Params.PathToGalsaZaWebDavDll = Engine;
-            generator.Params.SampleModelPath = TemplateProcessorTests.SampleModel;
-            return generator;
+            Projects.Install();
         }
 
         private static T Find<T>(Control parent, string name) where T : Control
@@ -78,7 +72,7 @@ namespace Backend.Tests
         {
             DiskProject project = new Ide("11.0").Open(Projects.WebApplication("System.Web"));
             WizardForm wizard = new WizardForm { ProjectFile = project.Project.GetFullPath(), Project = project.Project };
-            wizard.Generator = Installed(new AddToExistingProjectGenerator(project.Project, "licence-text"));
+            wizard.Generator = new AddToExistingProjectGenerator(project.Project, "licence-text");
             bool wentBack = false;
 
             List<Xstep> steps = Walk(wizard, step =>
@@ -106,7 +100,7 @@ namespace Backend.Tests
             Assert.Contains("OpenWebDAVFolder.wsf\" \"\\\\localhost@8080\\DavWWWRoot\\DAV\\\"", (string)project.Property("WebApplication.StartCmdLineArguments"));
             Assert.Equal(8081, project.Property("WebApplication.DevelopmentServerPort"));
             string projectFile = File.ReadAllText(project.FullName);
-            Assert.Contains("<HintPath>" + Engine + "</HintPath>", projectFile);
+            Assert.Contains("<HintPath>" + Projects.Engine + "</HintPath>", projectFile);
             Assert.Contains(@"<Compile Include=""WebDAVServerImpl\DavHandler.cs"" />", projectFile);
             Assert.Contains("<AutoAssignPort>false</AutoAssignPort>", projectFile);
             Assert.Contains("Created ", FinalText(steps));
@@ -117,7 +111,7 @@ namespace Backend.Tests
         {
             Ide ide = new Ide("11.0");
             DiskProject site = ide.Open(Projects.WebSite(false));
-            var generator = Installed(new AddToExistingProjectGenerator(site.Project, "licence-text"));
+            var generator = new AddToExistingProjectGenerator(site.Project, "licence-text");
             generator.Params.OpenWebDAVFolder = true;
             generator.Params.ACL = true;
             generator.Params.Storage = StorageType.ActiveDirectory;
@@ -147,7 +141,7 @@ namespace Backend.Tests
             File.WriteAllText(webConfig, "<configuration><system.web>");
             string[] before = Directory.GetFileSystemEntries(Path.GetDirectoryName(project.FullName), "*", SearchOption.AllDirectories);
             WizardForm wizard = new WizardForm { ProjectFile = project.Project.GetFullPath(), Project = project.Project };
-            wizard.Generator = Installed(new AddToExistingProjectGenerator(project.Project, "licence-text"));
+            wizard.Generator = new AddToExistingProjectGenerator(project.Project, "licence-text");
             Dialogs.Messages.Clear();
 
             List<Xstep> steps = Walk(wizard);
@@ -166,7 +160,7 @@ namespace Backend.Tests
         {
             Ide ide = new Ide("11.0");
             string folder = Path.Combine(Projects.NewFolder(), "DavShop");
-            var generator = Installed(new NewProjectGenerator(ide.Dte, "DavShop", folder, "Shop", "4.0", "licence-text"));
+            var generator = new NewProjectGenerator(ide.Dte, "DavShop", folder, "Shop", "4.0", "licence-text");
             Projects.OnUiThread(() =>
             {
                 StepFinal final = new StepFinal(new Uri("http://help.example/"));
@@ -189,8 +183,6 @@ namespace Backend.Tests
             attached.Open(Projects.WebApplication("System.Web"));
             string listener = Path.Combine(Projects.NewFolder(), "DavCal");
             var calendar = new GalsaZa.WebDAV.Server.Wizard361443.Generator.NewProjectGenerator(attached.Dte, "DavCal", listener, "Cal", "4.5", "licence-text", false, true);
-            calendar.Params.PathToGalsaZaWebDavDll = Engine;
-            calendar.Params.SampleModelPath = TemplateProcessorTests.SampleModel;
             Assert.True(calendar.Generate(s => { }, null));
 
             string solution = File.ReadAllText(attached.SolutionFullName);
@@ -248,8 +240,6 @@ namespace Backend.Tests
             DiskProject site = new Ide("11.0").Open(Projects.WebSite(false));
             var older = new GalsaZa.WebDAV.Server.Wizard305200.Forms.WizardForm { ProjectFile = site.Project.GetFullPath(), Project = site.Project };
             older.Generator = new GalsaZa.WebDAV.Server.Wizard305200.Generator.AddToExistingProjectGenerator(site.Project, "licence-text");
-            older.Generator.Params.PathToGalsaZaWebDavDll = Engine;
-            older.Generator.Params.SampleModelPath = TemplateProcessorTests.SampleModel;
 
             Assert.Equal(new[] { "StepAspNetControl", "Step1Control", "Step2Control", "DeltaVOptionsControl", "Step3Control", "Step4Control", "StartAction" },
                 Walk(older).Select(s => s.GetType().Name));
@@ -259,8 +249,6 @@ namespace Backend.Tests
             DiskProject application = new Ide("11.0").Open(Projects.WebApplication("System.Web"));
             var newer = new GalsaZa.WebDAV.Server.Wizard361443.Forms.WizardForm { ProjectFile = application.Project.GetFullPath(), Project = application.Project };
             newer.Generator = new GalsaZa.WebDAV.Server.Wizard361443.Generator.AddToExistingProjectGenerator(application.Project, "licence-text");
-            newer.Generator.Params.PathToGalsaZaWebDavDll = Engine;
-            newer.Generator.Params.SampleModelPath = TemplateProcessorTests.SampleModel;
 
             List<Xstep> steps = Walk(newer);
             Assert.Equal(new[] { "StepFinal", "TweetControl" }, steps.Skip(steps.Count - 2).Select(s => s.GetType().Name));

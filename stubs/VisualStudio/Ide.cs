@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Runtime.InteropServices;
 using EnvDTE;
@@ -22,6 +23,22 @@ namespace VisualStudio.StandIn
     {
         private const int E_NOINTERFACE = unchecked((int)0x80004002);
         private const int E_FAIL = unchecked((int)0x80004005);
+
+        /// <summary>
+        /// Like Visual Studio on Windows, finds an assembly that a LoadFrom-loaded one asks for in that
+        /// one's folder: Mono's loader takes the folder of "...\bin\x.dll" to end at the last "/".
+        /// </summary>
+        static Ide()
+        {
+            AppDomain.CurrentDomain.AssemblyResolve += (sender, args) =>
+            {
+                string location = args.RequestingAssembly?.Location.Replace('\\', '/');
+                if (string.IsNullOrEmpty(location))
+                    return null;
+                string file = Path.Combine(Path.GetDirectoryName(location), new AssemblyName(args.Name).Name + ".dll");
+                return File.Exists(file) ? Assembly.LoadFrom(file) : null;
+            };
+        }
 
         public Ide(string version)
         {
@@ -246,6 +263,17 @@ namespace VisualStudio.StandIn
                 target.Insert(Math.Min((int)Before, target.Count + 1) - 1, Item);
                 return StandIn.For<CommandBarControl>(new MenuControl((Menu)StandIn.TargetOf(Bar), Item));
             }
+        }
+
+        /// <summary>The add-in as Visual Studio hands it to OnConnection.</summary>
+        public class AddInEntry
+        {
+            public AddInEntry(string progId)
+            {
+                ProgID = progId;
+            }
+
+            public string ProgID { get; }
         }
 
         public class NamedCommand

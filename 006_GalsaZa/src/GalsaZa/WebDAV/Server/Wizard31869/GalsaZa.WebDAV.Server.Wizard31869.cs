@@ -228,35 +228,53 @@ namespace GalsaZa.WebDAV.Server.Wizard31869
 				if (cmdName == (addInInstance.ProgID + "." + Connect.addWebDAVServerCommandId))
 				{
 					handled = true;
-					Project activeProject = getActiveProject();
-
-					if (activeProject == null)
-						return;
-
-					// A null license ends the command without a message.
-					string license = LicenseManager.GetLicense(false);
-
-					if (license == null)
-						return;
-
-					//Start wizard.
-					WizardForm wizard = new WizardForm();
-					wizard.ProjectFile = activeProject.GetFullPath();
-					wizard.Generator = new AddToExistingProjectGenerator(activeProject, license);
-					wizard.Project = activeProject;
-
-					// Compares as text. "2.0" is rejected, while "3.5" and "4.0" pass.
-					if (String.Compare(wizard.Generator.Params.TargetFramework, "3.5") < 0)
-					{
-						MessageBox.Show(@"Only framework 3.5 and above is supported", Forms.WizardForm.FormHeader);
-						return;
-					}
-
-					SetCorrectDotNetVersionBinFolder(wizard.Generator.Params);
-
-					wizard.ShowDialog();
+					RunWizard();
 				}
 			}
+		}
+
+		/// <summary>
+		/// Runs the wizard from a Visual Studio package's menu command: what Exec does for the add-in's command.
+		/// </summary>
+		/// <param name="application">Root object of DTE object model.</param>
+		public void RunVsix(DTE2 application)
+		{
+			applicationObject = application;
+			RunWizard();
+		}
+
+		/// <summary>
+		/// Starts the wizard for the active project, behind the licence check.
+		/// </summary>
+		private void RunWizard()
+		{
+			Project activeProject = getActiveProject();
+
+			if (activeProject == null)
+				return;
+
+			// A null license ends the command without a message.
+			string license = LicenseManager.GetLicense(false);
+
+			if (license == null)
+				return;
+
+			//Start wizard.
+			WizardForm wizard = new WizardForm();
+			wizard.ProjectFile = activeProject.GetFullPath();
+			wizard.Generator = new AddToExistingProjectGenerator(activeProject, license);
+			wizard.Project = activeProject;
+
+			// Compares as text. "2.0" is rejected, while "3.5" and "4.0" pass.
+			if (String.Compare(wizard.Generator.Params.TargetFramework, "3.5") < 0)
+			{
+				MessageBox.Show(@"Only framework 3.5 and above is supported", Forms.WizardForm.FormHeader);
+				return;
+			}
+
+			SetCorrectDotNetVersionBinFolder(wizard.Generator.Params);
+
+			wizard.ShowDialog();
 		}
 
 	    internal static void SetCorrectDotNetVersionBinFolder(

@@ -59,8 +59,11 @@ namespace GalsaZa.WebDAV.Server.Wizard.RegistrationWizard
 
                 List<string> webDavKeys = new List<string>();
                 foreach (string keyName in subKeyNames)
-                    if (keyName.StartsWith(webDavAppName))
+                    if (keyName.StartsWith(webDavAppName, StringComparison.OrdinalIgnoreCase))
                         webDavKeys.Add(keyName);
+                // Key names are case-insensitive, and Windows lists them sorted; a registry that keeps
+                // neither (Mono's) is read the same way.
+                webDavKeys.Sort(StringComparer.OrdinalIgnoreCase);
 
                 for (int i = webDavKeys.Count - 1; i >= 0; i--)
                 {
