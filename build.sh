@@ -20,7 +20,7 @@ test() {
   local out
   out=$(mktemp)
   set +e
-  xvfb-run -a mono tests/bin/Debug/runner/xunit.console.exe tests/bin/Debug/Backend.Tests.dll -noappdomain 2>&1 | tee "$out"
+  LD_LIBRARY_PATH=$PWD/stubs/ObjectPicker/bin/Debug/native xvfb-run -a mono tests/bin/Debug/runner/xunit.console.exe tests/bin/Debug/Backend.Tests.dll -noappdomain 2>&1 | tee "$out"
   local rc=${PIPESTATUS[0]}
   set -e
   # The plain closing line: "N passed, N failed".

@@ -488,7 +488,7 @@ namespace AlreLix.Windows.Forms.ActiveDirectory
 			for (int i = 0; i < scopesArray.Length; i++)
 			{
 				Marshal.StructureToPtr(scopesArray[i],
-					(IntPtr)(((int)pScopesMemory) + i * Marshal.SizeOf(typeof(DsopScopeInitInfo))), false);
+					pScopesMemory + i * Marshal.SizeOf(typeof(DsopScopeInitInfo)), false);
 			}
 
 			// the DSOP_INIT_INFO struct defines the initialization 
@@ -560,11 +560,11 @@ namespace AlreLix.Windows.Forms.ActiveDirectory
 				{
 					objects = new DirectoryObject[count];
 
-					dsslist = (IntPtr)(((int)dsslist) + Marshal.SizeOf(typeof(uint)) + Marshal.SizeOf(typeof(uint)));
+					dsslist = dsslist + Marshal.SizeOf(typeof(uint)) + Marshal.SizeOf(typeof(uint));
 					for (int i = 0; i < count; i++)
 					{
 						DsSelection sel = (DsSelection)Marshal.PtrToStructure(dsslist, typeof(DsSelection));
-						dsslist = (IntPtr)(((int)dsslist) + Marshal.SizeOf(typeof(DsSelection)));
+						dsslist = dsslist + Marshal.SizeOf(typeof(DsSelection));
 						string nm = sel.pwzName;
 						string ad = sel.pwzADsPath;
 						string cl = sel.pwzClass;
