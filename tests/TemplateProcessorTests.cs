@@ -64,7 +64,7 @@ namespace Backend.Tests
             foreach (string file in processor.FilesGenerated.Values)
                 Assert.DoesNotMatch(@"\[[A-Z-]+\]", File.ReadAllText(file));
             Assert.Contains(Path.Combine(folder, "Shop.csproj"), processor.FilesGenerated.Values);
-            Assert.Contains(messages, m => m.StartsWith("Created ") && m.EndsWith("DavContext.cs"));
+            Assert.Contains(messages, m => m.StartsWith("Created ") && m.EndsWith("StorageRoot.cs"));
         }
 
         [Fact]
@@ -91,7 +91,7 @@ namespace Backend.Tests
             Assert.Contains("UrlRoutingModule-4.0", webConfig);
             Assert.Contains("key=\"WebDAVServer.LogPath\"", webConfig);
             Assert.False(File.Exists(Path.Combine(folder, p.ProjectName + ".csproj")));
-            Assert.True(File.Exists(Path.Combine(p.OutputDir, "DavContext.cs")));
+            Assert.True(File.Exists(Path.Combine(p.OutputDir, "StorageRoot.cs")));
         }
 
         [Fact]
@@ -113,7 +113,7 @@ namespace Backend.Tests
             Assert.Contains("<authentication mode=\"Windows\" />", webConfig);
             Assert.Contains("key=\"WebDAVServer.Class2\" value=\"False\"", webConfig);
             Assert.Contains("key=\"WebDAVServer.AutoVersionMode\" value=\"UpdateCheckin\"", webConfig);
-            Assert.Contains("ActiveDirectory storage", File.ReadAllText(Path.Combine(p.OutputDir, "DavContext.cs")));
+            Assert.Contains("ActiveDirectory storage", File.ReadAllText(Path.Combine(p.OutputDir, "StorageRoot.cs")));
             Assert.True(File.Exists(Path.Combine(p.OutputDir, "CalendarFolder.cs")));
             Assert.False(File.Exists(Path.Combine(p.OutputDir, "AddressbookFolder.cs")));
             Assert.True(File.Exists(Path.Combine(p.RepositoryPath, "Readme.txt")));

@@ -26,12 +26,12 @@ namespace GalsaZa.WebDAV.Server.Wizard31869.StepControl
             StepControls.Caption(this, "WebDAV server will process requests to the following folder of your web project:");
             tbFolder = StepControls.Add(this, new TextBox(), pParams.DavUrlPrefix.Trim('/'));
             lblUrl = StepControls.Add(this, new Label { AutoSize = false, Height = 36 }, "");
-            tbFolder.TextChanged += delegate { lblUrl.Text = Location(tbFolder.Text.Trim('/')); };
+            tbFolder.TextChanged += delegate { lblUrl.Text = FolderUrl(tbFolder.Text.Trim('/')); };
         }
 
         public override void Entering()
         {
-            lblUrl.Text = Location(tbFolder.Text.Trim('/'));
+            lblUrl.Text = FolderUrl(tbFolder.Text.Trim('/'));
         }
 
         public override bool SetSettings()
@@ -47,7 +47,7 @@ namespace GalsaZa.WebDAV.Server.Wizard31869.StepControl
                 MessageBox.Show(this, RS.ErrorPathInvalidChars, WizardForm.FormHeader);
                 return false;
             }
-            string location = Location(folder);
+            string location = FolderUrl(folder);
             if (location != null && !Uri.IsWellFormedUriString(location, UriKind.Absolute))
             {
                 MessageBox.Show(this, string.Format(RS.InvalidServerUrl, location), WizardForm.FormHeader);
@@ -62,7 +62,7 @@ namespace GalsaZa.WebDAV.Server.Wizard31869.StepControl
         /// The folder's URL on the project's server: IIS's URL, or the development server's port
         /// on localhost. Null while the port is not known yet (0, a dynamic port before the first run).
         /// </summary>
-        private string Location(string folder)
+        private string FolderUrl(string folder)
         {
             if (project == null)
                 return null;
