@@ -1,14 +1,14 @@
 #!/usr/bin/env bash
-# Sets up what the project needs (Mono and Xvfb from Debian's packages, when missing), builds
+# Sets up what the project needs (Mono, Xvfb and gcc from Debian's packages, when missing), builds
 # every part and runs the tests under Mono. Usage: bash build.sh [setup|build|test] (all three by default).
 set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
 
 setup() {
-  if ! command -v mono >/dev/null || ! command -v xvfb-run >/dev/null; then
+  if ! command -v mono >/dev/null || ! command -v xvfb-run >/dev/null || ! command -v gcc >/dev/null; then
     apt-get update
-    DEBIAN_FRONTEND=noninteractive apt-get install -y mono-complete xvfb
+    DEBIAN_FRONTEND=noninteractive apt-get install -y mono-complete xvfb gcc
   fi
 }
 
