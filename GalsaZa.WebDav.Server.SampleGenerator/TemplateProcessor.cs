@@ -64,7 +64,7 @@ namespace GalsaZa.WebDav.Server.SampleGenerator
                 CopyFile(Path.Combine(model, "Project", "Project.csproj"), Path.Combine(p.ProjectRootFolder, p.ProjectName + ".csproj"), values);
                 CopyFile(Path.Combine(model, "Project", "web.config"), Path.Combine(p.ProjectRootFolder, "web.config"), values);
             }
-            ConfigureWebConfig(p);
+            ConfigureWebConfig(p, values["[NAMESPACE]"]);
         }
 
         /// <summary>Removes what this run wrote and puts a changed Web.config back.</summary>
@@ -155,7 +155,7 @@ namespace GalsaZa.WebDav.Server.SampleGenerator
         /// Adds to the project's Web.config what the server needs: its handler at DavUrlPrefix, the
         /// authentication, account storage, routing, log path and options.
         /// </summary>
-        private void ConfigureWebConfig(ProcessingParams p)
+        private void ConfigureWebConfig(ProcessingParams p, string ns)
         {
             string path = Directory.GetFiles(p.ProjectRootFolder)
                 .FirstOrDefault(f => string.Equals(Path.GetFileName(f), "web.config", StringComparison.OrdinalIgnoreCase))
@@ -169,7 +169,7 @@ namespace GalsaZa.WebDav.Server.SampleGenerator
             config.LoadXml(webConfigOriginal);
             XmlElement root = config.DocumentElement;
             string prefix = p.DavUrlPrefix.Trim('/');
-            string handlerType = Placeholders(p)["[NAMESPACE]"] + ".DavHandler";
+            string handlerType = ns + ".DavHandler";
 
             XmlElement handlers = Element(root, "system.webServer", "handlers");
             Add(handlers, "add", "name", "WebDAVHandler", "path", prefix + "/*", "verb", "*", "type", handlerType, "preCondition", "integratedMode");
