@@ -109,10 +109,8 @@ namespace Microsoft.VisualStudio.Shell
     {
         public InstalledProductRegistrationAttribute(string productName, string productDetails, string productId)
         {
-            ProductId = productId;
         }
 
-        public string ProductId { get; }
         public short IconResourceID { get; set; }
     }
 

@@ -183,8 +183,6 @@ namespace VisualStudio.StandIn
             public List<string> Names { get; } = new List<string>();
             public List<string[]> Added { get; } = new List<string[]>();
 
-            public int Count => Names.Count;
-
             public System.Collections.IEnumerator GetEnumerator()
             {
                 return Names.Select(name => StandIn.For<Reference>(new Named(name))).ToList().GetEnumerator();
@@ -270,8 +268,6 @@ namespace VisualStudio.StandIn
                 this.name = name;
             }
 
-            public string Name => name;
-
             public object Value
             {
                 get => project.Property(name);
@@ -326,7 +322,6 @@ namespace VisualStudio.StandIn
                 this.path = path;
             }
 
-            public string Name => Path.GetFileName(path);
             public Document Document => null;
             public short FileCount => 1;
 

@@ -185,11 +185,6 @@ namespace VisualStudio.StandIn
             {
                 return projects[(int)index - 1].Project;
             }
-
-            public System.Collections.IEnumerator GetEnumerator()
-            {
-                return projects.Select(p => p.Project).GetEnumerator();
-            }
         }
 
         /// <summary>A context menu: its controls, numbered from 1.</summary>
