@@ -65,10 +65,11 @@ namespace Backend.Tests
             return CSharp(WebApplicationGuids, references);
         }
 
-        /// <summary>A file-system web site; with the engine, its bin holds GalsaZa.WebDAV.Server.dll.</summary>
+        /// <summary>A file-system web site named Garden; with the engine, its bin holds GalsaZa.WebDAV.Server.dll.</summary>
         public static string WebSite(bool withEngine)
         {
-            string folder = NewFolder();
+            string folder = Path.Combine(NewFolder(), "Garden");
+            Directory.CreateDirectory(folder);
             File.WriteAllText(Path.Combine(folder, "web.config"), "<?xml version=\"1.0\"?><configuration><system.web /></configuration>");
             if (withEngine)
             {

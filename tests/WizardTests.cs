@@ -102,6 +102,7 @@ namespace Backend.Tests
             string projectFile = File.ReadAllText(project.FullName);
             Assert.Contains("<HintPath>" + Projects.Engine + "</HintPath>", projectFile);
             Assert.Contains(@"<Compile Include=""WebDAVServerImpl\DavHandler.cs"" />", projectFile);
+            Assert.Contains("namespace WebApp.WebDAVServerImpl", File.ReadAllText(Path.Combine(Path.GetDirectoryName(project.FullName), "WebDAVServerImpl", "DavHandler.cs")));
             Assert.Contains("<AutoAssignPort>false</AutoAssignPort>", projectFile);
             Assert.Contains("Created ", FinalText(steps));
         }
@@ -124,7 +125,8 @@ namespace Backend.Tests
             });
 
             string folder = site.FullName;
-            Assert.True(File.Exists(Path.Combine(folder, "App_Code", "WebDAVServerImpl", "DavHandler.cs")));
+            Assert.Contains("namespace Garden.WebDAVServerImpl", File.ReadAllText(Path.Combine(folder, "App_Code", "WebDAVServerImpl", "DavHandler.cs")));
+            Assert.Contains("type=\"Garden.WebDAVServerImpl.DavHandler\"", File.ReadAllText(Path.Combine(folder, "web.config")));
             Assert.True(File.Exists(Path.Combine(folder, "bin", "GalsaZa.WebDAV.Server.dll")));
             Assert.Contains("System.DirectoryServices.AccountManagement", site.References.Names);
             Assert.Equal(1, site.Property("StartAction"));
@@ -245,6 +247,7 @@ namespace Backend.Tests
                 Walk(older).Select(s => s.GetType().Name));
             Assert.Equal(EnvDTE.wizardResult.wizardResultSuccess, older.Result);
             Assert.True(File.Exists(Path.Combine(site.FullName, "bin", "GalsaZa.WebDAV.Server.dll")));
+            Assert.Contains("namespace Garden.WebDAVServerImpl", File.ReadAllText(Path.Combine(site.FullName, "App_Code", "WebDAVServerImpl", "DavHandler.cs")));
 
             DiskProject application = new Ide("11.0").Open(Projects.WebApplication("System.Web"));
             var newer = new GalsaZa.WebDAV.Server.Wizard361443.Forms.WizardForm { ProjectFile = application.Project.GetFullPath(), Project = application.Project };

@@ -38,7 +38,8 @@ namespace VisualStudio.StandIn
             Project = StandIn.For<Project>(this);
             Hierarchy = StandIn.For<IHierarchyStandIn>(this);
             References = new ReferenceList(this);
-            properties["FullPath"] = folder + "/";
+            // As Visual Studio gives it, with a trailing backslash (read as a separator under MONO_IOMAP=all).
+            properties["FullPath"] = folder + "\\";
             if (projectFile != null)
             {
                 XDocument document = XDocument.Load(projectFile);
