@@ -23,6 +23,7 @@ namespace GalsaZa.WebDAV.Server.Wizard.RegistrationWizard
                 if (image != null)
                     form.Controls.Add(new PictureBox { Image = image.ToBitmap(), Location = new Point(12, 12), Size = new Size(32, 32) });
                 LinkLabel label = new LinkLabel { Text = text, Location = new Point(56, 12), Size = new Size(352, 90) };
+                label.Links.Clear();
                 foreach (Match url in Regex.Matches(text, @"https?://[^\s""<>]+"))
                     label.Links.Add(url.Index, url.Length, url.Value);
                 label.LinkClicked += (sender, e) => System.Diagnostics.Process.Start((string)e.Link.LinkData);
