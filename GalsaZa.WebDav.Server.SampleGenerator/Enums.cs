@@ -30,16 +30,17 @@ namespace GalsaZa.WebDav.Server.SampleGenerator
     }
 
     /// <summary>
-    /// What hosts the generated server.
+    /// What hosts the generated server. ASP_NET and ListenerOnly are newer names of the two
+    /// hostings before them.
     /// </summary>
     public enum HostingEnvironment
     {
         None,
         IIS,
-        ASP_NET,
         WebServer_IIS_or_ASPdotNetDevelopmentServer,
+        ASP_NET = WebServer_IIS_or_ASPdotNetDevelopmentServer,
         Standedalone_started_from_own_exe,
-        ListenerOnly,
+        ListenerOnly = Standedalone_started_from_own_exe,
     }
 
     /// <summary>

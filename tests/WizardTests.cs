@@ -237,6 +237,39 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void NewerWizardOpensAListenerProjectWithItsPortAndOffersFormsAuthenticationInAWebApplication()
+        {
+            var free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            free.Start();
+            string port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port.ToString();
+            free.Stop();
+            string folder = Path.Combine(Projects.NewFolder(), "DavLis");
+            var listener = new GalsaZa.WebDAV.Server.Wizard361443.Forms.WizardForm { ProjectFile = Path.Combine(folder, "DavLis.csproj") };
+            listener.Generator = new GalsaZa.WebDAV.Server.Wizard361443.Generator.NewProjectGenerator(new Ide("11.0").Dte, "DavLis", folder, "DavLis", "4.5", "licence-text", true, false);
+
+            List<Xstep> steps = Walk(listener, step =>
+            {
+                if (step is GalsaZa.WebDAV.Server.Wizard361443.Forms.Views.StepListenerControl)
+                    step.Controls.OfType<TextBox>().Single().Text = port;
+                return true;
+            });
+
+            Assert.IsType<GalsaZa.WebDAV.Server.Wizard361443.Forms.Views.StepListenerControl>(steps[0]);
+            Assert.Equal("General", Find<Label>(listener, "lblStepAspNet").Text);
+            Assert.Equal(EnvDTE.wizardResult.wizardResultSuccess, listener.Result);
+            Assert.Contains("key=\"WebDAVServer.DavLocation\" value=\"http://localhost:" + port + "/\"", File.ReadAllText(Path.Combine(folder, "web.config")));
+
+            DiskProject application = new Ide("11.0").Open(Projects.WebApplication("System.Web"));
+            var existing = new GalsaZa.WebDAV.Server.Wizard361443.Generator.AddToExistingProjectGenerator(application.Project, "licence-text");
+            var texts = new Dictionary<string, string>();
+            Projects.OnUiThread(() => texts = (Dictionary<string, string>)typeof(GalsaZa.WebDAV.Server.Wizard361443.Forms.Step4Control)
+                .GetField("rbTexts", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .GetValue(new GalsaZa.WebDAV.Server.Wizard361443.Forms.Step4Control(existing.Params, new Uri("http://help.example/"))));
+            Assert.StartsWith("Forms + Basic.", texts["rbBasic"]);
+            Assert.StartsWith("Forms + Digest.", texts["rbDigest"]);
+        }
+
+        [Fact]
         public void OlderWizardFormsWalkTheirStepsAndGenerate()
         {
             DiskProject site = new Ide("11.0").Open(Projects.WebSite(false));
