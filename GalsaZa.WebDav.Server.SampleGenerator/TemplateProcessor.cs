@@ -9,7 +9,8 @@ namespace GalsaZa.WebDav.Server.SampleGenerator
 {
     /// <summary>
     /// Writes a WebDAV server implementation from the sample model into OutputDir and configures
-    /// the project's Web.config for it. Every file written is recorded, so RollBack can undo a run.
+    /// the project's Web.config for it; a server started from its own exe is a console program
+    /// with an App.config. Every file written is recorded, so RollBack can undo a run.
     /// </summary>
     public class TemplateProcessor
     {
@@ -34,6 +35,7 @@ namespace GalsaZa.WebDav.Server.SampleGenerator
             if (!Directory.Exists(model))
                 throw new DirectoryNotFoundException("Sample model not found: " + model);
             Dictionary<string, string> values = Placeholders(p);
+            bool listener = p.Hosting == HostingEnvironment.Standedalone_started_from_own_exe;
 
             Message("Generating WebDAV server implementation in " + p.OutputDir);
             CopyFolder(Path.Combine(model, "Common"), p.OutputDir, values);
@@ -48,6 +50,8 @@ namespace GalsaZa.WebDav.Server.SampleGenerator
                 CopyFolder(Path.Combine(model, "CardDav"), p.OutputDir, values);
             if (p.AddCustomGetHandler)
                 CopyFolder(Path.Combine(model, "GetHandler"), p.OutputDir, values);
+            if (listener)
+                CopyFolder(Path.Combine(model, "Listener"), p.OutputDir, values);
             if (p.PopulateWithSampleData && !string.IsNullOrEmpty(p.RepositoryPath))
             {
                 Message("Populating " + p.RepositoryPath + " with sample data");
@@ -61,10 +65,11 @@ namespace GalsaZa.WebDav.Server.SampleGenerator
                 values["[COMPILE-ITEMS]"] = string.Concat(FilesGenerated.Values
                     .Where(f => f.EndsWith(".cs", StringComparison.OrdinalIgnoreCase) && f.StartsWith(p.ProjectRootFolder))
                     .Select(f => "    <Compile Include=\"" + f.Substring(p.ProjectRootFolder.Length).TrimStart('\\', '/') + "\" />" + Environment.NewLine));
-                CopyFile(Path.Combine(model, "Project", "Project.csproj"), Path.Combine(p.ProjectRootFolder, p.ProjectName + ".csproj"), values);
-                CopyFile(Path.Combine(model, "Project", "web.config"), Path.Combine(p.ProjectRootFolder, "web.config"), values);
+                CopyFile(Path.Combine(model, "Project", listener ? "Listener.csproj" : "Project.csproj"), Path.Combine(p.ProjectRootFolder, p.ProjectName + ".csproj"), values);
+                string config = listener ? "App.config" : "web.config";
+                CopyFile(Path.Combine(model, "Project", config), Path.Combine(p.ProjectRootFolder, config), values);
             }
-            ConfigureWebConfig(p, values["[NAMESPACE]"]);
+            ConfigureWebConfig(p, values["[NAMESPACE]"], listener);
         }
 
         /// <summary>Removes what this run wrote and puts a changed Web.config back.</summary>
@@ -153,13 +158,15 @@ namespace GalsaZa.WebDav.Server.SampleGenerator
 
         /// <summary>
         /// Adds to the project's Web.config what the server needs: its handler at DavUrlPrefix, the
-        /// authentication, account storage, routing, log path and options.
+        /// authentication, account storage, routing, log path and options. A listener's App.config
+        /// gets what a program reads: the account storage's connection string and the options.
         /// </summary>
-        private void ConfigureWebConfig(ProcessingParams p, string ns)
+        private void ConfigureWebConfig(ProcessingParams p, string ns, bool listener)
         {
+            string name = listener ? "App.config" : "web.config";
             string path = Directory.GetFiles(p.ProjectRootFolder)
-                .FirstOrDefault(f => string.Equals(Path.GetFileName(f), "web.config", StringComparison.OrdinalIgnoreCase))
-                ?? Path.Combine(p.ProjectRootFolder, "Web.config");
+                .FirstOrDefault(f => string.Equals(Path.GetFileName(f), name, StringComparison.OrdinalIgnoreCase))
+                ?? Path.Combine(p.ProjectRootFolder, listener ? "App.config" : "Web.config");
             Message("Configuring " + path);
             webConfigPath = path;
             webConfigOriginal = File.ReadAllText(path);
@@ -168,31 +175,34 @@ namespace GalsaZa.WebDav.Server.SampleGenerator
             config.PreserveWhitespace = true;
             config.LoadXml(webConfigOriginal);
             XmlElement root = config.DocumentElement;
-            string prefix = p.DavUrlPrefix.Trim('/');
-            string handlerType = ns + ".DavHandler";
+            if (!listener)
+            {
+                string prefix = p.DavUrlPrefix.Trim('/');
+                string handlerType = ns + ".DavHandler";
 
-            XmlElement handlers = Element(root, "system.webServer", "handlers");
-            Add(handlers, "add", "name", "WebDAVHandler", "path", prefix + "/*", "verb", "*", "type", handlerType, "preCondition", "integratedMode");
-            Add(Element(root, "system.web", "httpHandlers"), "add", "path", prefix + "/*", "verb", "*", "type", handlerType);
+                XmlElement handlers = Element(root, "system.webServer", "handlers");
+                Add(handlers, "add", "name", "WebDAVHandler", "path", prefix + "/*", "verb", "*", "type", handlerType, "preCondition", "integratedMode");
+                Add(Element(root, "system.web", "httpHandlers"), "add", "path", prefix + "/*", "verb", "*", "type", handlerType);
 
-            XmlElement authentication = Element(root, "system.web", "authentication");
-            bool keepMode = p.DualModeAuthentication && !string.IsNullOrEmpty(p.WebConfigAuthMode);
-            if (!keepMode)
-                authentication.SetAttribute("mode", p.AuthenticationType == AuthenticationType.Windows ? "Windows" : "None");
-            if (p.AuthenticationType == AuthenticationType.Anonymous)
-                Add(Element(root, "system.web", "authorization"), "allow", "users", "*");
-            else
-                Add(Element(root, "system.web", "authorization"), "deny", "users", "?");
+                XmlElement authentication = Element(root, "system.web", "authentication");
+                bool keepMode = p.DualModeAuthentication && !string.IsNullOrEmpty(p.WebConfigAuthMode);
+                if (!keepMode)
+                    authentication.SetAttribute("mode", p.AuthenticationType == AuthenticationType.Windows ? "Windows" : "None");
+                if (p.AuthenticationType == AuthenticationType.Anonymous)
+                    Add(Element(root, "system.web", "authorization"), "allow", "users", "*");
+                else
+                    Add(Element(root, "system.web", "authorization"), "deny", "users", "?");
+            }
 
             if (p.AuthStorage == AuthenticationStorage.SQLServer)
             {
                 Add(Element(root, "connectionStrings"), "add", "name", "WebDAVServer", "connectionString", p.SqlConnectionString ?? "", "providerName", "System.Data.SqlClient");
-                if (p.ConfigureMembershipProviderIfNeeded && Element(root, "system.web", "membership", "providers").SelectSingleNode("add") == null)
+                if (!listener && p.ConfigureMembershipProviderIfNeeded && Element(root, "system.web", "membership", "providers").SelectSingleNode("add") == null)
                     Add(Element(root, "system.web", "membership", "providers"), "add", "name", "WebDAVServerMembership",
                         "type", "System.Web.Security.SqlMembershipProvider", "connectionStringName", "WebDAVServer");
             }
 
-            if (p.AddRoutingConfig)
+            if (p.AddRoutingConfig && !listener)
                 Add(Element(root, "system.webServer", "modules"), "add", "name", "UrlRoutingModule-4.0", "type", "System.Web.Routing.UrlRoutingModule", "preCondition", "");
 
             XmlElement settings = Element(root, "appSettings");

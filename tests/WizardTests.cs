@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using GalsaZa.WebDav.Server.SampleGenerator;
 using GalsaZa.WebDAV.Server.Wizard31869;
 using GalsaZa.WebDAV.Server.Wizard31869.Forms;
@@ -237,7 +238,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void NewerWizardOpensAListenerProjectWithItsPortAndOffersFormsAuthenticationInAWebApplication()
+        public void NewerWizardMakesAListenerProgramThatServesOnThePortOfItsStepAndOffersFormsAuthenticationInAWebApplication()
         {
             var free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
             free.Start();
@@ -257,7 +258,39 @@ namespace Backend.Tests
             Assert.IsType<GalsaZa.WebDAV.Server.Wizard361443.Forms.Views.StepListenerControl>(steps[0]);
             Assert.Equal("General", Find<Label>(listener, "lblStepAspNet").Text);
             Assert.Equal(EnvDTE.wizardResult.wizardResultSuccess, listener.Result);
-            Assert.Contains("key=\"WebDAVServer.DavLocation\" value=\"http://localhost:" + port + "/\"", File.ReadAllText(Path.Combine(folder, "web.config")));
+            Assert.Contains("key=\"WebDAVServer.DavLocation\" value=\"http://localhost:" + port + "/\"", File.ReadAllText(Path.Combine(folder, "App.config")));
+
+            // Built as its project file says, with Mono's compiler, then started and asked as a WebDAV client would.
+            XDocument project = XDocument.Load(Path.Combine(folder, "DavLis.csproj"));
+            Func<string, IEnumerable<XElement>> items = type => project.Descendants().Where(e => e.Name.LocalName == type);
+            string exe = Path.Combine(folder, "bin", "DavLis.exe");
+            Directory.CreateDirectory(Path.GetDirectoryName(exe));
+            string arguments = "-target:" + items("OutputType").Single().Value.ToLower() + " -out:\"" + exe + "\"" +
+                string.Concat(items("Reference").Select(r => " -r:\"" + (r.Elements().SingleOrDefault()?.Value ?? r.Attribute("Include").Value) + "\"")) +
+                string.Concat(items("Compile").Select(c => " \"" + Path.Combine(folder, c.Attribute("Include").Value) + "\""));
+            using (System.Diagnostics.Process compiler = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mcs", arguments) { UseShellExecute = false }))
+            {
+                compiler.WaitForExit();
+                Assert.Equal(0, compiler.ExitCode);
+            }
+            File.Copy(Path.Combine(folder, "App.config"), exe + ".config");
+            var start = new System.Diagnostics.ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false, RedirectStandardOutput = true };
+            using (System.Diagnostics.Process server = System.Diagnostics.Process.Start(start))
+            using (var client = new System.Net.WebClient())
+            {
+                try
+                {
+                    Assert.StartsWith("Serving WebDAV at", server.StandardOutput.ReadLine());
+                    client.UploadString("http://localhost:" + port + "/note.txt", "PUT", "stored by the listener");
+                    Assert.Equal("stored by the listener", client.DownloadString("http://localhost:" + port + "/note.txt"));
+                }
+                finally
+                {
+                    if (!server.HasExited)
+                        server.Kill();
+                }
+            }
+            Assert.Equal("stored by the listener", File.ReadAllText(Path.Combine(listener.ProcessingParams.RepositoryPath, "note.txt")));
 
             DiskProject application = new Ide("11.0").Open(Projects.WebApplication("System.Web"));
             var existing = new GalsaZa.WebDAV.Server.Wizard361443.Generator.AddToExistingProjectGenerator(application.Project, "licence-text");
