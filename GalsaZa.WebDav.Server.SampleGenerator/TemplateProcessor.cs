@@ -166,7 +166,7 @@ namespace GalsaZa.WebDav.Server.SampleGenerator
             string name = listener ? "App.config" : "web.config";
             string path = Directory.GetFiles(p.ProjectRootFolder)
                 .FirstOrDefault(f => string.Equals(Path.GetFileName(f), name, StringComparison.OrdinalIgnoreCase))
-                ?? Path.Combine(p.ProjectRootFolder, listener ? "App.config" : "Web.config");
+                ?? Path.Combine(p.ProjectRootFolder, listener ? name : "Web.config");
             Message("Configuring " + path);
             webConfigPath = path;
             webConfigOriginal = File.ReadAllText(path);

@@ -22,13 +22,14 @@ namespace [NAMESPACE]
             listener.AuthenticationSchemes = authentication == "Windows" ? AuthenticationSchemes.IntegratedWindowsAuthentication
                 : (AuthenticationSchemes)Enum.Parse(typeof(AuthenticationSchemes), authentication);
             listener.Start();
+            string prefix = new Uri(location).AbsolutePath;
             Console.WriteLine("Serving WebDAV at " + location);
             while (true)
             {
                 HttpListenerContext context = listener.GetContext();
                 try
                 {
-                    ProcessRequest(context, new Uri(location).AbsolutePath);
+                    ProcessRequest(context, prefix);
                 }
                 catch (Exception e)
                 {
