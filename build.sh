@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Sets up what the project needs (Mono, Xvfb and gcc from Debian's packages, when missing), builds
+# Sets up what the project needs (Mono, Xvfb, xdpyinfo and gcc from Debian's packages, when missing), builds
 # every part and runs the tests under Mono. Usage: bash build.sh [setup|build|test] (all three by default).
 set -euo pipefail
 cd "$(dirname "$0")"
