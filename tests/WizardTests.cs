@@ -109,6 +109,19 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void GeneratorsOfEachVersionTakeTheProjectsWholeFrameworkVersion()
+        {
+            string folder = Projects.WebApplication("System.Web");
+            string projectFile = Path.Combine(folder, "WebApp.csproj");
+            File.WriteAllText(projectFile, File.ReadAllText(projectFile).Replace("v4.0", "v4.7.2"));
+            EnvDTE.Project project = new Ide("11.0").Open(folder).Project;
+
+            Assert.Equal("4.7.2", new AddToExistingProjectGenerator(project, "licence-text").Params.TargetFramework);
+            Assert.Equal("4.7.2", new GalsaZa.WebDAV.Server.Wizard305200.Generator.AddToExistingProjectGenerator(project, "licence-text").Params.TargetFramework);
+            Assert.Equal("4.7.2", new GalsaZa.WebDAV.Server.Wizard361443.Generator.AddToExistingProjectGenerator(project, "licence-text").Params.TargetFramework);
+        }
+
+        [Fact]
         public void GenerationIntoAWebSiteCopiesTheEngineIntoBinAndSetsTheStartPage()
         {
             Ide ide = new Ide("11.0");
@@ -156,6 +169,24 @@ namespace Backend.Tests
             Assert.Single(Dialogs.Messages, m => m.StartsWith(WizardForm.FormHeader));
             Assert.Equal(before, Directory.GetFileSystemEntries(Path.GetDirectoryName(project.FullName), "*", SearchOption.AllDirectories));
             Assert.DoesNotContain("GalsaZa.WebDAV.Server", project.References.Names);
+
+            // A read-only project file whose flag the user keeps stops both versions before anything is written.
+            Func<Func<EnvDTE.Project, StepFinal, bool>, bool> declined = generate =>
+            {
+                DiskProject readOnly = new Ide("11.0").Open(Projects.WebApplication("System.Web"));
+                File.SetAttributes(readOnly.FullName, FileAttributes.ReadOnly);
+                bool generated = true;
+                Projects.OnUiThread(() =>
+                {
+                    StepFinal view = new StepFinal(new Uri("http://help.example/"));
+                    IntPtr handle = view.Handle;
+                    generated = generate(readOnly.Project, view);
+                });
+                Assert.False(Directory.Exists(Path.Combine(Path.GetDirectoryName(readOnly.FullName), "WebDAVServerImpl")));
+                return generated;
+            };
+            Assert.False(declined((p, view) => new AddToExistingProjectGenerator(p, "licence-text").Generate(s => { }, view)));
+            Assert.False(declined((p, view) => new GalsaZa.WebDAV.Server.Wizard361443.Generator.AddToExistingProjectGenerator(p, "licence-text").Generate(s => { }, view)));
         }
     
         [Fact]
@@ -193,7 +224,25 @@ namespace Backend.Tests
             Assert.Matches("Project\\(\"{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}\"\\) = \"DavCal\", \"[/\\\\]?DavCal[/\\\\]DavCal.csproj\"", solution);
             Assert.Contains("GlobalSection(ProjectConfigurationPlatforms) = postSolution", solution);
             Assert.True(File.Exists(Path.Combine(listener, "CalendarFolder.cs")));
-            Assert.Equal(1, attached.Projects.First().Property("WebApplication.DebugStartAction"));
+            Assert.Null(attached.Projects.Single().Property("WebApplication.DebugStartAction"));
+
+            // Into an open solution whose first project has no web.config: the project added is the one set up.
+            Ide open = new Ide("11.0");
+            open.Dte.Solution.Create(Projects.NewFolder(), "Open.sln");
+            string library = Projects.CSharp(null);
+            File.Delete(Path.Combine(library, "Web.config"));
+            open.Open(library);
+            var added = new NewProjectGenerator(open.Dte, "DavAdded", Path.Combine(Projects.NewFolder(), "DavAdded"), "Added", "4.0", "licence-text");
+            Projects.OnUiThread(() =>
+            {
+                StepFinal final = new StepFinal(new Uri("http://help.example/"));
+                IntPtr handle = final.Handle;
+                Assert.True(added.Generate(s => { }, final));
+            });
+            var calendarAdded = new GalsaZa.WebDAV.Server.Wizard361443.Generator.NewProjectGenerator(open.Dte, "DavCal", Path.Combine(Projects.NewFolder(), "DavCal"), "Cal", "4.5", "licence-text", false, true);
+            Assert.True(calendarAdded.Generate(s => { }, null));
+            Assert.Equal(1, open.Projects.Last().Property("WebApplication.DebugStartAction"));
+            Assert.Null(open.Projects.First().Property("WebApplication.DebugStartAction"));
         }
 
         [Fact]

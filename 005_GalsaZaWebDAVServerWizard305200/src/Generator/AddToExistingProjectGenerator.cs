@@ -85,9 +85,8 @@ namespace GalsaZa.WebDAV.Server.Wizard305200.Generator
             Params.ConfigureMembershipProviderIfNeeded = false;
 
             string moniker = project.Properties.Item("TargetFrameworkMoniker").Value.ToString();
-            // Keeps the last three characters of the moniker, so ".NETFramework,Version=v4.5"
-            // gives "4.5"; a two-digit version like "v4.7.2" would give ".2".
-            Params.TargetFramework = moniker.Substring(moniker.Length - 3);
+            // The moniker's version, so ".NETFramework,Version=v4.5" gives "4.5" and "v4.7.2" gives "4.7.2".
+            Params.TargetFramework = new System.Runtime.Versioning.FrameworkName(moniker).Version.ToString();
 
             string webConfigPath = Path.Combine(Path.GetDirectoryName(EnvDTEProjectExensions.GetFullPath(project)), "Web.config");
             if(File.Exists(webConfigPath))

@@ -82,9 +82,9 @@ namespace GalsaZa.WebDAV.Server.Wizard361443.Generator
                 Params.SqlConnectionString = @"Server=(localdb)\v11.0;Integrated Security=SSPI;AttachDbFileName=|DataDirectory|\WebDav\DB\WebDav.mdf";
 
             string targetFramework = project.Properties.Item("TargetFrameworkMoniker").Value.ToString();
-            // Keeps the last three characters of the moniker. For example
-            // ".NETFramework,Version=v4.5" gives "4.5".
-            Params.TargetFramework = targetFramework.Substring(targetFramework.Length - 3);
+            // The moniker's version. For example ".NETFramework,Version=v4.5" gives "4.5" and
+            // "v4.7.2" gives "4.7.2".
+            Params.TargetFramework = new System.Runtime.Versioning.FrameworkName(targetFramework).Version.ToString();
 
             string webConfigPath = Path.Combine(Path.GetDirectoryName(project.GetFullPath()), "Web.config");
             if (File.Exists(webConfigPath))
@@ -140,18 +140,15 @@ namespace GalsaZa.WebDAV.Server.Wizard361443.Generator
             FormReadOnlyList(new[] { GetFilePathByName("Web.config"), project.GetFullPath() }, wasReadOnly);
 
             //Ask user to remove read-only attr (to modify it later)
-            bool result = MakeFileWritable(GetFilePathByName("Web.config"), wasReadOnly);
-            // Web.config must be writable. If the user declines, nothing has been generated yet,
-            // so returning is enough.
+            bool result = MakeFileWritable(GetFilePathByName("Web.config"), wasReadOnly) && MakeFileWritable(project.GetFullPath(), wasReadOnly);
+            // Web.config and the project file must be writable. If the user declines, nothing has
+            // been generated yet, so returning is enough.
             if (!result)
             {
                 logMessage("Can not proceed, the file is read-only.");
                 logMessage("Press \"Close\" to exit.");
                 return false;
             }
-
-            // The result is ignored. A read-only project file does not stop generation.
-            MakeFileWritable(project.GetFullPath(), wasReadOnly);
 
             try
             {

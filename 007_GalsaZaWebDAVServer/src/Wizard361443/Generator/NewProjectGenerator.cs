@@ -110,9 +110,10 @@ namespace GalsaZa.WebDAV.Server.Wizard361443.Generator
             ConvertProjectTo2012(projectFile, Params);
             if (dte != null)
             {
+                Project proj = null;
                 try
                 {
-                    dte.Solution.AddFromFile(projectFile, false);
+                    proj = dte.Solution.AddFromFile(projectFile, false);
                 }
                 catch (System.Runtime.InteropServices.COMException)
                 {
@@ -123,10 +124,9 @@ namespace GalsaZa.WebDAV.Server.Wizard361443.Generator
                     dte.Solution.SaveAs(path);
                     AddNewProject(path, projectFile, Params.ProjectName);
                 }
-                if (Params.Hosting == HostingEnvironment.WebServer_IIS_or_ASPdotNetDevelopmentServer)
+                // A project written into the .sln text by hand is not loaded, so it is left as it is.
+                if (proj != null && Params.Hosting == HostingEnvironment.WebServer_IIS_or_ASPdotNetDevelopmentServer)
                 {
-                    // Item(1) is assumed to be the project just added.
-                    Project proj = dte.Solution.Projects.Item(1);
                     proj.Properties.Item("WebApplication.DebugStartAction").Value = 1;//prjWebApplicationDebugStartActionURL
                     ProjectItem webConfig = proj.ProjectItems.Item("Web.config");
                     webConfig.Open(Constants.vsViewKindPrimary);

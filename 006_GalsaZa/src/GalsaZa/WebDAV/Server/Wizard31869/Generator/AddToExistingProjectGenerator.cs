@@ -84,9 +84,8 @@ namespace GalsaZa.WebDAV.Server.Wizard31869.Generator
 			Params.ConfigureMembershipProviderIfNeeded = false;
 
 			string targetFW = project.Properties.Item("TargetFrameworkMoniker").Value.ToString();
-			// Keeps the last three characters of the moniker, e.g. ".NETFramework,Version=v4.5"
-			// gives "4.5".
-			Params.TargetFramework = targetFW.Substring(targetFW.Length - 3);
+			// The moniker's version, e.g. ".NETFramework,Version=v4.5" gives "4.5" and "v4.7.2" gives "4.7.2".
+			Params.TargetFramework = new System.Runtime.Versioning.FrameworkName(targetFW).Version.ToString();
 
 			string webConfigPath = Path.Combine(Path.GetDirectoryName(project.GetFullPath()), "Web.config");
 			if (File.Exists(webConfigPath))
@@ -144,10 +143,10 @@ namespace GalsaZa.WebDAV.Server.Wizard31869.Generator
 			List<string> wasReadOnly = new List<string>(2);
 			FormReadOnlyList(new string[] { GetFilePathByName("Web.config"), project.GetFullPath() }, wasReadOnly);
 			bool webConfigWasWritable = MakeFileWritable(GetFilePathByName("Web.config"), wasReadOnly);
-			// Refusing for Web.config stops here, before any file is generated.
+			// Refusing for Web.config or the project file stops here, before any file is generated.
 			if (!webConfigWasWritable) return false;
 			
-			MakeFileWritable(project.GetFullPath(), wasReadOnly);
+			if (!MakeFileWritable(project.GetFullPath(), wasReadOnly)) return false;
 
 			// On failure, generated files are rolled back and the exception is rethrown.
 			// References, project items and start options are only touched after this succeeds.

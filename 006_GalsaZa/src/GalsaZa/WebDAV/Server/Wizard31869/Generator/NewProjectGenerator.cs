@@ -112,9 +112,10 @@ EndProject";
 
 			if (dte != null)
 			{
+				Project project = null;
 				try
 				{
-					dte.Solution.AddFromFile(projectFile, false);
+					project = dte.Solution.AddFromFile(projectFile, false);
 				}
 				catch (COMException)
 				{
@@ -125,9 +126,10 @@ EndProject";
 					AddNewProject(newSolutionFile, projectFile, Params.ProjectName);
 				}
 
-				// EnvDTE collections are 1-based, so this is the first project in the solution.
-				ProjectItem webConfig = dte.Solution.Projects.Item(1).ProjectItems.Item("web.config");
-				webConfig.Open("{7651A703-06E5-11D1-8EBD-00A0C90F26EA}");
+				// The project just added opens its web.config; one written into the solution file
+				// by hand is not loaded, so there is none to open.
+				if (project != null)
+					project.ProjectItems.Item("web.config").Open("{7651A703-06E5-11D1-8EBD-00A0C90F26EA}");
 			}
 
 			return true;
