@@ -74,7 +74,7 @@ namespace Backend.Tests
             DiskProject project = new Ide("11.0").Open(Projects.WebApplication("System.Web"));
             WizardForm wizard = new WizardForm { ProjectFile = project.Project.GetFullPath(), Project = project.Project };
             wizard.Generator = new AddToExistingProjectGenerator(project.Project, "licence-text");
-            bool wentBack = false;
+            bool wentBack = false, emptyPortKept = false;
 
             List<Xstep> steps = Walk(wizard, step =>
             {
@@ -88,6 +88,10 @@ namespace Backend.Tests
                 {
                     step.Entering();
                     Find<RadioButton>(step, "rbNetworkPlace").Checked = true;
+                    Find<TextBox>(step, "tbPort").Text = "";
+                    Dialogs.Messages.Clear();
+                    Find<Button>(wizard, "btnNext").PerformClick();
+                    emptyPortKept = step.Visible && Dialogs.Messages.Any(m => m.EndsWith("Please specify a port number from 1 to 65535."));
                     Find<TextBox>(step, "tbPort").Text = "8081";
                 }
                 return true;
@@ -95,6 +99,7 @@ namespace Backend.Tests
 
             Assert.Equal(new[] { "StepAspNetControl", "Step1Control", "Step2Control", "Step1Control", "Step2Control", "DeltaVOptionsControl",
                 "Step3Control", "Step4Control", "StartAction", "StepFinal" }, steps.Select(s => s.GetType().Name));
+            Assert.True(emptyPortKept);
             Assert.Equal(EnvDTE.wizardResult.wizardResultSuccess, wizard.Result);
             Assert.Contains("GalsaZa.WebDAV.Server", project.References.Names);
             Assert.Equal(2, project.Property("WebApplication.DebugStartAction"));
@@ -284,6 +289,38 @@ namespace Backend.Tests
             Assert.Equal("http://localhost:8080/files/", p.DavLocation);
             Assert.Equal(StorageType.FileAndFolder, p.Storage);
             Assert.Equal(Path.Combine(used, "new"), p.RepositoryPath);
+        }
+
+        [Fact]
+        public void DigestConfirmedLetsEveryMembershipProviderRetrievePasswordsAndKeepsEncryptedOnes()
+        {
+            var help = new Uri("http://help.example/");
+            var versions = new Func<ProcessingParams, Xstep>[] { p => new Step4Control(p, help), p => new GalsaZa.WebDAV.Server.Wizard361443.Forms.Step4Control(p, help) };
+            foreach (Func<ProcessingParams, Xstep> version in versions)
+            {
+                string folder = Projects.NewFolder(), webConfig = Path.Combine(folder, "web.config");
+                File.WriteAllText(webConfig, "<configuration><system.web><membership><providers><add name=\"hashed\" passwordFormat=\"Hashed\" />" +
+                    "<add name=\"encrypted\" passwordFormat=\"Encrypted\" enablePasswordRetrieval=\"true\" requiresQuestionAndAnswer=\"false\" />" +
+                    "</providers></membership></system.web></configuration>");
+                Dialogs.MessageAnswer = DialogResult.OK;
+                try
+                {
+                    Projects.OnUiThread(() =>
+                    {
+                        Xstep step = version(new ProcessingParams { ProjectRootFolder = folder });
+                        Find<RadioButton>(step, "rbDigest").Checked = true;
+                        Assert.True(step.SetSettings());
+                    });
+                }
+                finally
+                {
+                    Dialogs.MessageAnswer = DialogResult.None;
+                }
+
+                XElement[] providers = XDocument.Load(webConfig).Descendants("add").ToArray();
+                Assert.Equal(new[] { "Clear", "Encrypted" }, providers.Select(a => (string)a.Attribute("passwordFormat")));
+                Assert.All(providers, a => Assert.Equal("true", (string)a.Attribute("enablePasswordRetrieval")));
+            }
         }
 
         [Fact]

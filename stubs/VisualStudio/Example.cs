@@ -25,6 +25,8 @@ namespace VisualStudio.StandIn
 
         public static List<string> Messages { get; } = new List<string>();
         public static Action<Form> OnForm { get; set; }
+        /// <summary>The button a message box is answered with; None closes it, which answers Cancel.</summary>
+        public static DialogResult MessageAnswer { get; set; }
 
         public static void Watch()
         {
@@ -83,7 +85,10 @@ namespace VisualStudio.StandIn
                 string text = (string)form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
                 Messages.Add(form.Text + ": " + text);
                 Console.WriteLine("[message box] " + form.Text + ": " + text);
-                form.Close();
+                if (MessageAnswer == DialogResult.None)
+                    form.Close();
+                else
+                    form.DialogResult = MessageAnswer;
             }
             else
             {

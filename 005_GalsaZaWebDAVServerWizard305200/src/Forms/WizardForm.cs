@@ -107,8 +107,8 @@ namespace GalsaZa.WebDAV.Server.Wizard305200.Forms
                 }
 
 
-            string version = System.Reflection.Assembly.LoadFrom(this.Generator.Params.PathToGalsaZaWebDavDll)
-                .GetName().Version.ToString().TrimEnd('0').TrimEnd('.');
+            Version assemblyVersion = System.Reflection.Assembly.LoadFrom(this.Generator.Params.PathToGalsaZaWebDavDll).GetName().Version;
+            string version = assemblyVersion.ToString(assemblyVersion.Revision == 0 ? 3 : 4);
             this.Text = this.Text + " v" + version;
             CurrentShow();
             CheckFirst();
@@ -119,6 +119,7 @@ namespace GalsaZa.WebDAV.Server.Wizard305200.Forms
             catch (Exception ex)
             {
                 MessageBox.Show(ex.ToString());
+                Close();
             }
 
         }

@@ -356,6 +356,7 @@ namespace GalsaZa.WebDAV.Server.Wizard361443.Forms
             s += " ";
             g.DrawString(firstWord, boldFont, brush, 18, currentRow);
             float currentRowLeft = g.MeasureString(firstWord, boldFont).Width + 3;
+            boldFont.Dispose();
 
             List<int> spacesPositions = new List<int>();
             for (int i = 0; i < s.Length; i++)
@@ -454,9 +455,9 @@ namespace GalsaZa.WebDAV.Server.Wizard361443.Forms
 
         /// <summary>
         /// A single provider entry that fails the check is enough to trigger the prompt. Confirming
-        /// then sets all three attributes on every entry, and it sets passwordFormat to Clear even
-        /// on entries already marked Encrypted. Cancel leaves the file untouched. Errors are only
-        /// reported, and Digest stays selected in both cases.
+        /// then sets all three attributes on every entry, and passwordFormat to Clear on entries
+        /// not marked Encrypted. Cancel leaves the file untouched. Errors are only reported, and
+        /// Digest stays selected in both cases.
         /// </summary>
         private void fixMembershipProviderParameters()
         {
@@ -501,7 +502,8 @@ namespace GalsaZa.WebDAV.Server.Wizard361443.Forms
                         {
                             node.SetAttribute("enablePasswordRetrieval", "true");
                             node.SetAttribute("requiresQuestionAndAnswer", "false");
-                            node.SetAttribute("passwordFormat", "Clear");
+                            if (node.GetAttribute("passwordFormat") != "Encrypted")
+                                node.SetAttribute("passwordFormat", "Clear");
                         }
                         doc.Save(webConfig);
                     }

@@ -135,6 +135,7 @@ namespace GalsaZa.WebDAV.Server.Wizard361443.Forms
             catch (Exception ex)
             {
                 MessageBox.Show(ex.ToString());
+                Close();
             }
             Thread.Sleep(500);
             BringToFront();
@@ -144,9 +145,8 @@ namespace GalsaZa.WebDAV.Server.Wizard361443.Forms
         {
             get
             {
-                var version = Assembly.LoadFrom(Generator.Params.PathToGalsaZaWebDavDll).GetName().Version.ToString();
-                version = version.TrimEnd('0').TrimEnd('.');
-                return version;
+                var version = Assembly.LoadFrom(Generator.Params.PathToGalsaZaWebDavDll).GetName().Version;
+                return version.ToString(version.Revision == 0 ? 3 : 4);
             }
         }
 
@@ -162,7 +162,10 @@ namespace GalsaZa.WebDAV.Server.Wizard361443.Forms
             try
             {
                 if (ViewIsLast)
+                {
                     Close();
+                    return;
+                }
 
                 // A step that rejects its input keeps the user on it.
                 if (!views[current].SetSettings())
@@ -194,10 +197,14 @@ namespace GalsaZa.WebDAV.Server.Wizard361443.Forms
                         GenerationFailed();
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
-                // Any error, including one rethrown by Finish, ends in the failed state.
-                GenerationFailed();
+                // An error on the final step, including one rethrown by Finish, ends in the failed
+                // state; one on an earlier step is shown.
+                if (views[current] is StepFinal)
+                    GenerationFailed();
+                else
+                    MessageBox.Show(this, ex.Message, FormHeader);
             }
         }
 

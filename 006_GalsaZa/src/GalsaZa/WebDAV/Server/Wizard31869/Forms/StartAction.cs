@@ -132,7 +132,14 @@ namespace GalsaZa.WebDAV.Server.Wizard31869.Forms
                 pParams.StartProgram = this.startProgram;
                 // The script path is quoted so spaces in OutputDir survive.
                 pParams.StartArguments = "\"" + System.IO.Path.Combine(pParams.OutputDir, "OpenWebDAVFolder.wsf") + "\" " + this.startArguments;
-                pParams.FixedDevelopmentServerPort = panelPort.Visible ? int.Parse(tbPort.Text) : -1;
+                int port = -1;
+                // A port box that is shown but holds no number keeps the user on this step.
+                if (panelPort.Visible && !int.TryParse(tbPort.Text, out port))
+                {
+                    System.Windows.Forms.MessageBox.Show(this, GalsaZa.WebDAV.Server.Wizard4_0_2416.RS.OutOfPortRange, WizardForm.FormHeader);
+                    return false;
+                }
+                pParams.FixedDevelopmentServerPort = port;
             }
 
             return true;

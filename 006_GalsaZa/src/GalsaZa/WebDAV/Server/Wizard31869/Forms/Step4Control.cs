@@ -201,6 +201,7 @@ namespace GalsaZa.WebDAV.Server.Wizard31869.Forms
             // If the bold word measures 40, width is 43 and the first line continues at x 61.
             // Later lines reset width to 0 and start at x 18.
             float width = g.MeasureString(firstWord, fontBold).Width + 3;  // 18 is X, 3 - free space between words.
+            fontBold.Dispose();
 
             // Find white spaces in string.
             List<int> spaces = new List<int>();
@@ -341,12 +342,13 @@ namespace GalsaZa.WebDAV.Server.Wizard31869.Forms
                     if (hasPossibleErrors && MessageBox.Show(message, "Confirm", MessageBoxButtons.OKCancel) == DialogResult.OK)
                     {
                         // Every provider is rewritten, not only the failing ones. An Encrypted
-                        // format that passed the check becomes Clear.
+                        // format that passed the check stays.
                         foreach (XmlElement membershipNode in doc.SelectNodes(xpath))
                         {
                             membershipNode.SetAttribute("enablePasswordRetrieval", "true");
                             membershipNode.SetAttribute("requiresQuestionAndAnswer", "false");
-                            membershipNode.SetAttribute("passwordFormat", "Clear");
+                            if (membershipNode.GetAttribute("passwordFormat") != "Encrypted")
+                                membershipNode.SetAttribute("passwordFormat", "Clear");
                         }
                         // Overwrites the project's web.config in place; Cancel leaves the file
                         // untouched.

@@ -122,6 +122,7 @@ namespace GalsaZa.WebDAV.Server.Wizard31869.Forms
             catch (Exception ex)
             {
                 MessageBox.Show(ex.ToString());
+                Close();
             }
         }
 
@@ -129,9 +130,9 @@ namespace GalsaZa.WebDAV.Server.Wizard31869.Forms
         {
             get
             {
-                string strVersionFull = Assembly.LoadFrom(Generator.Params.PathToGalsaZaWebDavDll).GetName().Version.ToString();
-                // For example, "3.2.1540.0" becomes "3.2.1540".
-                string strVersion = strVersionFull.TrimEnd('0').TrimEnd('.');
+                Version versionFull = Assembly.LoadFrom(Generator.Params.PathToGalsaZaWebDavDll).GetName().Version;
+                // For example, "3.2.1540.0" becomes "3.2.1540"; a revision other than 0 stays.
+                string strVersion = versionFull.ToString(versionFull.Revision == 0 ? 3 : 4);
                 return strVersion;
             }
         }
@@ -149,7 +150,10 @@ namespace GalsaZa.WebDAV.Server.Wizard31869.Forms
             {
                 // exit
                 if (ViewIsLast)
+                {
                     Close();
+                    return;
+                }
 
                 // A false result keeps the user on the current step.
                 if (!views[current].SetSettings())
@@ -193,11 +197,11 @@ namespace GalsaZa.WebDAV.Server.Wizard31869.Forms
                     Close();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
 
                 // After a failure on the last step the form stays open with a Close button, so the
-                // log in the final step can still be read.
+                // log in the final step can still be read. A failing step before it is shown.
                 Result = wizardResult.wizardResultFailure;
                 if (ViewIsLast)
                 {
@@ -205,6 +209,8 @@ namespace GalsaZa.WebDAV.Server.Wizard31869.Forms
                     btnNext.Text = "Close";
                     finished = true;
                 }
+                else
+                    MessageBox.Show(this, ex.Message, FormHeader);
             }
             finally
             {
