@@ -25,9 +25,11 @@ namespace Backend.Tests
             Projects.Install();
         }
 
-        private static vsCommandStatus Status(string project)
+        private static vsCommandStatus Status(string project, bool selected = true)
         {
             Ide ide = Example.Start(project, "11.0", new string[0]);
+            if (!selected)
+                ide.Selected = null;
             string progId;
             var addIn = (IDTCommandTarget)Example.Connect(Wizard, ide, ext_ConnectMode.ext_cm_Startup, out progId);
             vsCommandStatus status = vsCommandStatus.vsCommandStatusUnsupported;
@@ -59,6 +61,7 @@ namespace Backend.Tests
             Assert.Equal(vsCommandStatus.vsCommandStatusSupported, Status(Projects.WebApplication("System.Web", "GalsaZa.WebDAV.Server")));
             Assert.Equal(vsCommandStatus.vsCommandStatusSupported, Status(Projects.WebSite(true)));
             Assert.Equal(vsCommandStatus.vsCommandStatusUnsupported, Status(Projects.CSharp(null, "System.Web")));
+            Assert.Equal(vsCommandStatus.vsCommandStatusUnsupported, Status(Projects.WebApplication("System.Web"), selected: false));
         }
 
         /// <summary>Runs the wizard from a package's click (RunVsix) and returns the forms and boxes shown.</summary>

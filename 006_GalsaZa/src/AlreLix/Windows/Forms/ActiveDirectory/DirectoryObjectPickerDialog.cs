@@ -513,8 +513,9 @@ namespace AlreLix.Windows.Forms.ActiveDirectory
 			// attribute values.
 			info.apwzAttributeNames = IntPtr.Zero;
 
-			// initialize
+			// initialize; the picker copies the scopes here, so their block is freed after it
 			int hr = dsop.Initialize(ref info);
+			Marshal.FreeHGlobal(pScopesMemory);
 			// Any code other than S_OK is treated as failure.
 			if (hr != Hresult.S_OK)
 				return null;

@@ -22,8 +22,7 @@ namespace GalsaZa.WebDAV.Server.Wizard31869
 		/// <returns>List of GUIDs.</returns>
 		public static List<Guid> GetProjectTypeGuids(this Project proj)
 		{
-			// If the hierarchy lookup fails, this stays empty. Split then yields one empty entry
-			// and new Guid throws FormatException.
+			// If the hierarchy lookup fails, this stays empty and the list of types is empty.
 			string projectTypeGuids = "";
 			object service = null;
 			IVsSolution solution = null;
@@ -44,7 +43,7 @@ namespace GalsaZa.WebDAV.Server.Wizard31869
 			}
 			// The aggregate string is semicolon-separated. Example: "{349C5851-…};{FAE04EC0-…}"
 			// yields two GUIDs, outermost flavor first.
-			string[] projTypes = projectTypeGuids.Split(';');
+			string[] projTypes = projectTypeGuids.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
 
 			List<Guid> Guids = new List<Guid>(projTypes.Length);
 			foreach (string projTypeGuid in projTypes)

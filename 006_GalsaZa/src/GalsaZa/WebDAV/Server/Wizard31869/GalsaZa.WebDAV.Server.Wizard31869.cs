@@ -169,7 +169,7 @@ namespace GalsaZa.WebDAV.Server.Wizard31869
 						// Steps past the anchor and any items whose caption starts like this one,
 						// so the new item goes after them.
 						iCntrl++;
-					} while (elementCommandBarPopup.Controls[iCntrl].Caption.StartsWith(GetMenuItemText.Substring(0, 15)));
+					} while (iCntrl <= elementCommandBarPopup.Controls.Count && elementCommandBarPopup.Controls[iCntrl].Caption.StartsWith(GetMenuItemText.Substring(0, 15)));
 					break;
 				}
 			}
@@ -305,11 +305,13 @@ namespace GalsaZa.WebDAV.Server.Wizard31869
 			{
 				if (commandName == (addInInstance.ProgID + "." + Connect.addWebDAVServerCommandId))
 				{
-					// Starts unsupported so the command stays hidden outside qualifying projects.
-					// Once WebDAV has been added, it is shown but disabled.
+					// Starts unsupported so the command stays hidden outside qualifying projects and
+					// when no project is selected. Once WebDAV has been added, it is shown but disabled.
 					status = vsCommandStatus.vsCommandStatusUnsupported;
 
 		            Project activeProject = getActiveProject();
+		            if (activeProject == null)
+		                return;
                     var projTypeGuids = activeProject.GetProjectTypeGuids();
 
                     // A web site qualifies on its own. Other projects need the C# type plus the
