@@ -103,6 +103,13 @@ namespace Backend.Tests
                     Assert.Contains("WebDAV", Dialogs.Messages[2]);
                     Assert.DoesNotContain("Exception", Dialogs.Messages[2]);
                 }
+
+                // With no project selected, 3.6.1472 refuses as it does for a project it cannot take.
+                Ide none = Example.Start(webApplication, "11.0", new string[0]);
+                none.Selected = null;
+                Dialogs.Messages.Clear();
+                Projects.OnUiThread(() => Example.Command(Example.Site(typeof(GalsaZa.WebDav.Server.Vsix3_6_1472.VSixPackage3_6_1472).Assembly.Location, none)).Invoke());
+                Assert.StartsWith("GalsaZa WebDAV Server Engine v3.6.1472: WebDAV cannot be added", Dialogs.Messages.Single());
             }
             finally
             {

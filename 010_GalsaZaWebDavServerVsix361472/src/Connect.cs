@@ -94,10 +94,11 @@ namespace GalsaZa.WebDav.Server.Vsix3_6_1472
                 }
                 string sRegKey = @"SOFTWARE\GalsaZa\WebDAV Server Engine .NET";
 
-                Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(sRegKey);
+                string installDir;
                 // The install folder is stored as a value named after the product version, so each
                 // installed version has its own entry under the same key.
-                string installDir = regKey == null ? null : (string)regKey.GetValue("3.6.1472");
+                using (Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(sRegKey))
+                    installDir = regKey == null ? null : (string)regKey.GetValue("3.6.1472");
                 if (installDir == null)
                 {
                     System.Windows.Forms.MessageBox.Show("Registry record cannot be found: HKLM\\" + sRegKey + " key: " +
@@ -161,6 +162,10 @@ namespace GalsaZa.WebDav.Server.Vsix3_6_1472
                 ms.GetCurrentSelection(out hierarchyPtr, out itemid, out p, out selectionContainerPtr);
 
                 var v2Hierarchy = System.Runtime.InteropServices.Marshal.GetTypedObjectForIUnknown(hierarchyPtr, typeof(IVsHierarchy)) as IVsHierarchy;
+                // The object holds its own reference, so the ones the selection handed out are released.
+                System.Runtime.InteropServices.Marshal.Release(hierarchyPtr);
+                if (selectionContainerPtr != IntPtr.Zero)
+                    System.Runtime.InteropServices.Marshal.Release(selectionContainerPtr);
 
                 if (v2Hierarchy != null)
                 {
@@ -179,12 +184,12 @@ namespace GalsaZa.WebDav.Server.Vsix3_6_1472
         /// </summary>
         private bool WebDavCanBeAdded()
         {
-            // Only the first of the active solution projects is checked; a null array means
-            // nothing usable is selected.
+            // Only the first of the active solution projects is checked; a null or empty array
+            // means nothing usable is selected.
             DTE2 dte = (DTE2)GetService(typeof(DTE));
             Array projects = dte.ActiveSolutionProjects as Array;
 
-            if (projects == null) return false;
+            if (projects == null || projects.Length == 0) return false;
 
             var project = projects.GetValue(0) as Project;
 
