@@ -105,9 +105,10 @@ namespace GalsaZa.WebDav.Server.Vsix3_7_1638
 
 
         string regKey = @"SOFTWARE\GalsaZa\WebDAV Server Engine .NET";
-        RegistryKey engineKey = Registry.LocalMachine.OpenSubKey(regKey);
+        string regBinPath;
         // A missing key and a missing value both end up as null here and produce the same message.
-        string regBinPath = null == engineKey ? null : (string)engineKey.GetValue("3.7.1638");
+        using(RegistryKey engineKey = Registry.LocalMachine.OpenSubKey(regKey))
+          regBinPath = null == engineKey ? null : (string)engineKey.GetValue("3.7.1638");
 
         if(null == regBinPath)
         {
@@ -288,15 +289,14 @@ namespace GalsaZa.WebDav.Server.Vsix3_7_1638
       solution = (IVsSolution)service;
       hr = solution.GetProjectOfUniqueName(proj.UniqueName, out hierarchy);
 
-      // On failure the result stays empty, and splitting it yields one empty token, which the Guid
-      // constructor rejects.
+      // On failure the result stays empty, and splitting it yields no token.
       if(0 == hr)
       {
         aggregatableProject = (IVsAggregatableProject)hierarchy;
         hr = aggregatableProject.GetAggregateProjectTypeGuids(out result);
       }
 
-      var guids = result.Split(';');
+      var guids = result.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
       List<Guid> lstFound = new List<Guid>(guids.Length);
       foreach(string guidtoken in guids)
       {

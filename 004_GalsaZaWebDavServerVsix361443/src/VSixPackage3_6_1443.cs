@@ -43,7 +43,7 @@ namespace GalsaZa.WebDav.Server.Vsix3_6_1443
         /// </summary>
         public VSixPackage3_6_1443()
         {
-            Debug.WriteLine("Entering constructor for: {0}", this.ToString());
+            Debug.WriteLine(string.Format("Entering constructor for: {0}", this.ToString()));
         }
 
 
@@ -97,10 +97,10 @@ namespace GalsaZa.WebDav.Server.Vsix3_6_1443
 			    }
 
                 String installFolder;
-                RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\GalsaZa\WebDAV Server Engine .NET");
                 // The value named after the package version holds the engine install folder; a
                 // missing key or value both end up as null.
-                installFolder = key == null ? null : (String)key.GetValue("3.6.1443");
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\GalsaZa\WebDAV Server Engine .NET"))
+                    installFolder = key == null ? null : (String)key.GetValue("3.6.1443");
 
                 if (installFolder == null) 
                 {
@@ -164,6 +164,10 @@ namespace GalsaZa.WebDav.Server.Vsix3_6_1443
                 monitorSelection.GetCurrentSelection(out hierarchyPtr, out itemCookie, out multiItemSelect, out selectionContainerPtr);
 
                 IVsHierarchy selectedHierarchy = Marshal.GetTypedObjectForIUnknown(hierarchyPtr, typeof(IVsHierarchy)) as IVsHierarchy;
+                // The object holds its own reference, so the ones the selection handed out are released.
+                Marshal.Release(hierarchyPtr);
+                if (selectionContainerPtr != IntPtr.Zero)
+                    Marshal.Release(selectionContainerPtr);
                 if (selectedHierarchy != null)
                 {
                     object selectedObject;

@@ -96,7 +96,7 @@ namespace GalsaZa.WebDav.Server.Vsix4_0_2416
             int galsaZaControlsLastIndex = galsaZaControlsFirstIndex;
             // Walks down past the adjacent sibling commands whose captions sort before this one,
             // so the final index is where this caption belongs in sorted order.
-            while (IsGalsaZaControl(projectMenu.Controls[galsaZaControlsLastIndex + 1]) && commandText.CompareTo(projectMenu.Controls[galsaZaControlsLastIndex + 1].Caption) > 0)
+            while (galsaZaControlsLastIndex < projectMenu.Controls.Count && IsGalsaZaControl(projectMenu.Controls[galsaZaControlsLastIndex + 1]) && commandText.CompareTo(projectMenu.Controls[galsaZaControlsLastIndex + 1].Caption) > 0)
             {
                 galsaZaControlsLastIndex++;
             }
@@ -374,9 +374,9 @@ namespace GalsaZa.WebDav.Server.Vsix4_0_2416
                 aggrProj = (IVsAggregatableProject)hier;
                 hr = aggrProj.GetAggregateProjectTypeGuids(out projectTypeGuidsString);
             }
-            // An empty type string splits into one empty entry, and new Guid then throws.
+            // An empty type string gives an empty list.
             var projectTypeGuids = new List<Guid>(projectTypeGuidsString.Split(';').Length);
-            foreach (string g in projectTypeGuidsString.Split(';'))
+            foreach (string g in projectTypeGuidsString.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
                 projectTypeGuids.Add(new Guid(g));
             return projectTypeGuids;
         }

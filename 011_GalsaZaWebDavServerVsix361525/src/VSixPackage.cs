@@ -89,7 +89,9 @@ namespace GalsaZa.WebDav.Server.Vsix3_6_1525
                 string regKey = @"SOFTWARE\GalsaZa\WebDAV Server Engine .NET";
                 // OpenSubKey returns null when the key is absent, so a missing key surfaces as an
                 // exception caught below, while a missing value reaches the null check.
-                string webDAVServerInstallDir = (string)Registry.LocalMachine.OpenSubKey(regKey).GetValue("3.6.1525");
+                string webDAVServerInstallDir;
+                using (RegistryKey installKey = Registry.LocalMachine.OpenSubKey(regKey))
+                    webDAVServerInstallDir = (string)installKey.GetValue("3.6.1525");
 
                 if (webDAVServerInstallDir == null)
                 {
@@ -307,9 +309,8 @@ namespace GalsaZa.WebDav.Server.Vsix3_6_1525
                 result = aggregatableProject.GetAggregateProjectTypeGuids(out guidsList);
             }
 
-            // An empty string splits into one empty entry and new Guid throws, so a failed lookup
-            // becomes an exception rather than an empty list.
-            String[] guids = guidsList.Split(';');
+            // A failed lookup leaves the string empty, which gives an empty list.
+            String[] guids = guidsList.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
             List<Guid> guidList = new List<Guid>(guids.Length);
 
             foreach (String s in guids)
