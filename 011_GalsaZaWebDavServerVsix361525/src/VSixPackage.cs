@@ -85,13 +85,13 @@ namespace GalsaZa.WebDav.Server.Vsix3_6_1525
                     return;
                 }
 
-                // Read AddWebDAVServerImpl for this version from hklm. this may throw exception if this registry key is missing.
+                // Read AddWebDAVServerImpl for this version from hklm.
                 string regKey = @"SOFTWARE\GalsaZa\WebDAV Server Engine .NET";
-                // OpenSubKey returns null when the key is absent, so a missing key surfaces as an
-                // exception caught below, while a missing value reaches the null check.
+                // OpenSubKey returns null when the key is absent, so a missing key, like a missing
+                // value, reaches the null check.
                 string webDAVServerInstallDir;
                 using (RegistryKey installKey = Registry.LocalMachine.OpenSubKey(regKey))
-                    webDAVServerInstallDir = (string)installKey.GetValue("3.6.1525");
+                    webDAVServerInstallDir = installKey == null ? null : (string)installKey.GetValue("3.6.1525");
 
                 if (webDAVServerInstallDir == null)
                 {
