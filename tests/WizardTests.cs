@@ -63,6 +63,19 @@ namespace Backend.Tests
             return steps;
         }
 
+        /// <summary>Runs a generator on the UI thread with the final step it reports to, as the wizard hands it over.</summary>
+        private static bool Generate(Func<StepFinal, bool> generate)
+        {
+            bool generated = false;
+            Projects.OnUiThread(() =>
+            {
+                StepFinal final = new StepFinal(new Uri("http://help.example/"));
+                IntPtr handle = final.Handle;
+                generated = generate(final);
+            });
+            return generated;
+        }
+
         private static string FinalText(List<Xstep> steps)
         {
             return steps.OfType<StepFinal>().Single().Controls.OfType<RichTextBox>().Single().Text;
@@ -136,12 +149,7 @@ namespace Backend.Tests
             generator.Params.ACL = true;
             generator.Params.Storage = StorageType.ActiveDirectory;
             var log = new List<string>();
-            Projects.OnUiThread(() =>
-            {
-                StepFinal final = new StepFinal(new Uri("http://help.example/"));
-                IntPtr handle = final.Handle;
-                Assert.True(generator.Generate(log.Add, final));
-            });
+            Assert.True(Generate(final => generator.Generate(log.Add, final)));
 
             string folder = site.FullName;
             Assert.Contains("namespace Garden.WebDAVServerImpl", File.ReadAllText(Path.Combine(folder, "App_Code", "WebDAVServerImpl", "DavHandler.cs")));
@@ -180,13 +188,7 @@ namespace Backend.Tests
             {
                 DiskProject readOnly = new Ide("11.0").Open(Projects.WebApplication("System.Web"));
                 File.SetAttributes(readOnly.FullName, FileAttributes.ReadOnly);
-                bool generated = true;
-                Projects.OnUiThread(() =>
-                {
-                    StepFinal view = new StepFinal(new Uri("http://help.example/"));
-                    IntPtr handle = view.Handle;
-                    generated = generate(readOnly.Project, view);
-                });
+                bool generated = Generate(view => generate(readOnly.Project, view));
                 Assert.False(Directory.Exists(Path.Combine(Path.GetDirectoryName(readOnly.FullName), "WebDAVServerImpl")));
                 return generated;
             };
@@ -200,12 +202,7 @@ namespace Backend.Tests
             Ide ide = new Ide("11.0");
             string folder = Path.Combine(Projects.NewFolder(), "DavShop");
             var generator = new NewProjectGenerator(ide.Dte, "DavShop", folder, "Shop", "4.0", "licence-text");
-            Projects.OnUiThread(() =>
-            {
-                StepFinal final = new StepFinal(new Uri("http://help.example/"));
-                IntPtr handle = final.Handle;
-                Assert.True(generator.Generate(s => { }, final));
-            });
+            Assert.True(Generate(final => generator.Generate(s => { }, final)));
 
             Assert.Equal(Path.Combine(Path.GetDirectoryName(folder), "Shop.sln"), ide.SolutionFullName);
             Assert.Equal(Path.Combine(folder, "DavShop.csproj"), ide.Projects.Single().FullName);
@@ -238,12 +235,7 @@ namespace Backend.Tests
             File.Delete(Path.Combine(library, "Web.config"));
             open.Open(library);
             var added = new NewProjectGenerator(open.Dte, "DavAdded", Path.Combine(Projects.NewFolder(), "DavAdded"), "Added", "4.0", "licence-text");
-            Projects.OnUiThread(() =>
-            {
-                StepFinal final = new StepFinal(new Uri("http://help.example/"));
-                IntPtr handle = final.Handle;
-                Assert.True(added.Generate(s => { }, final));
-            });
+            Assert.True(Generate(final => added.Generate(s => { }, final)));
             var calendarAdded = new GalsaZa.WebDAV.Server.Wizard361443.Generator.NewProjectGenerator(open.Dte, "DavCal", Path.Combine(Projects.NewFolder(), "DavCal"), "Cal", "4.5", "licence-text", false, true);
             Assert.True(calendarAdded.Generate(s => { }, null));
             Assert.Equal(1, open.Projects.Last().Property("WebApplication.DebugStartAction"));
