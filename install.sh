@@ -12,8 +12,8 @@ set -euo pipefail
 cd "$(dirname "$0")"
 root=$(realpath -m "${1:-$HOME/GalsaZaWebDAV}")
 mkdir -p "$root/VSWizard/bin" "$root/Server/bin/.Net 4.0"
-cp 006_GalsaZa/bin/Debug/* "$root/VSWizard/bin/"
-if [ -d 001_SetGalsaZaWebDAVServerLicense/bin/Debug ]; then cp 001_SetGalsaZaWebDAVServerLicense/bin/Debug/* "$root/VSWizard/bin/"; fi
+cp GalsaZa.WebDAV.Server.Wizard/bin/Debug/* "$root/VSWizard/bin/"
+if [ -d SetGalsaZaWebDAVServerLicense/bin/Debug ]; then cp SetGalsaZaWebDAVServerLicense/bin/Debug/* "$root/VSWizard/bin/"; fi
 cp stubs/GalsaZa.WebDAV.Server/bin/Debug/GalsaZa.WebDAV.Server.dll "$root/Server/bin/.Net 4.0/"
 rm -rf "$root/VSWizardSampleModel" && cp -r VSWizardSampleModel "$root/"
 ln -sfn . "$root/v4.0.2416" && ln -sfn VSWizard "$root/VSWizard14" && ln -sfn VSWizard "$root/VSWizard11"

@@ -134,7 +134,7 @@ namespace Backend.Tests
         [Fact]
         public void LicenceProgramExitCodes()
         {
-            string program = Path.Combine(Path.GetDirectoryName(Wizard), "..", "..", "..", "001_SetGalsaZaWebDAVServerLicense", "bin", "Debug", "SetGalsaZaWebDAVServerLicense.exe");
+            string program = Path.Combine(Path.GetDirectoryName(Wizard), "..", "..", "..", "SetGalsaZaWebDAVServerLicense", "bin", "Debug", "SetGalsaZaWebDAVServerLicense.exe");
             Func<string, int> run = arguments =>
             {
                 using (Process process = Process.Start(new ProcessStartInfo("mono", "\"" + program + "\" " + arguments) { UseShellExecute = false }))
