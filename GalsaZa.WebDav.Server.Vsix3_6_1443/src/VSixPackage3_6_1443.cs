@@ -229,7 +229,7 @@ namespace GalsaZa.WebDav.Server.Vsix3_6_1443
             }
 
             // This kind GUID identifies C# projects.
-            if (project.Kind == "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}")
+            if (project.Kind == VSLangProj.PrjKind.prjKindCSharpProject)
             {
                 //check .Net 4 Web application project references
                 bool isWebApp = true;

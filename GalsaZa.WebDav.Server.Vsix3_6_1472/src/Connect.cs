@@ -247,7 +247,7 @@ namespace GalsaZa.WebDav.Server.Vsix3_6_1472
             }
             
             // C# project
-            if (project.Kind == "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}")
+            if (project.Kind == VSLangProj.PrjKind.prjKindCSharpProject)
             {
                 // Starts true and is cleared by a System.Web or System.Web.Mvc reference, so a C#
                 // project without either is reported as already added and the command is disabled

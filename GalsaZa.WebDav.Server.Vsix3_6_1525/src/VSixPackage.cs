@@ -212,7 +212,7 @@ namespace GalsaZa.WebDav.Server.Vsix3_6_1525
             if (project.Kind == "{E24C65DC-7377-472b-9ABA-BC803B73C61A}") // "This project is a Website."
             {
                 // It is Null for 3.5.
-                if ( project.CodeModel != null && project.CodeModel.Language != "{B5E9BD34-6D3E-4B5D-925E-8A43B79820B4}") // Not a C# project
+                if ( project.CodeModel != null && project.CodeModel.Language != CodeModelLanguageConstants.vsCMLanguageCSharp) // Not a C# project
                     return ProjectStatus.WrongLanguage;
 
                 // Project is web site.
@@ -248,7 +248,7 @@ namespace GalsaZa.WebDav.Server.Vsix3_6_1525
             }
 
             // Web application project. // Unloaded project does not have Kind.
-            if (project.Kind == "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}")
+            if (project.Kind == PrjKind.prjKindCSharpProject)
             {
                 // Stays true unless a System.Web or System.Web.Mvc reference is found; a reference
                 // to the server wins even if found earlier.
@@ -303,7 +303,7 @@ namespace GalsaZa.WebDav.Server.Vsix3_6_1525
             // A zero HRESULT means the hierarchy was found; on failure guidsList stays empty.
             result = solution.GetProjectOfUniqueName(proj.UniqueName, out hierarchy);
 
-            if (result == 0)
+            if (result == Microsoft.VisualStudio.VSConstants.S_OK)
             {
                 aggregatableProject = (IVsAggregatableProject)hierarchy;
                 result = aggregatableProject.GetAggregateProjectTypeGuids(out guidsList);
@@ -338,7 +338,7 @@ namespace GalsaZa.WebDav.Server.Vsix3_6_1525
             System.Guid riid = g;
             serviceProvider = (Microsoft.VisualStudio.OLE.Interop.IServiceProvider)serviceProviderObject;
             hr = serviceProvider.QueryService(ref g, ref riid, out servicePtr);
-            if (hr != 0)
+            if (hr != Microsoft.VisualStudio.VSConstants.S_OK)
             {
                 // Any nonzero HRESULT is thrown; a success with a null pointer returns null.
                 Marshal.ThrowExceptionForHR(hr);

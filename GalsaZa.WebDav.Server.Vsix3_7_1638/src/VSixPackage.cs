@@ -200,7 +200,7 @@ namespace GalsaZa.WebDav.Server.Vsix3_7_1638
         {
           // A null code model is let through, so a web site with no code model is not rejected for
           // language.
-          if (null != project.CodeModel && "{B5E9BD34-6D3E-4B5D-925E-8A43B79820B4}" != project.CodeModel.Language)
+          if (null != project.CodeModel && CodeModelLanguageConstants.vsCMLanguageCSharp != project.CodeModel.Language)
           {
             return ProjectStatus.WrongLanguage;
           }
@@ -237,7 +237,7 @@ namespace GalsaZa.WebDav.Server.Vsix3_7_1638
           }
           return ProjectStatus.WebDavCanBeAdded;
         }
-        else if(project.Kind == "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}")
+        else if(project.Kind == PrjKind.prjKindCSharpProject)
         {
           bool seemsWebApp = true;
 
@@ -290,7 +290,7 @@ namespace GalsaZa.WebDav.Server.Vsix3_7_1638
       hr = solution.GetProjectOfUniqueName(proj.UniqueName, out hierarchy);
 
       // On failure the result stays empty, and splitting it yields no token.
-      if(0 == hr)
+      if(VSConstants.S_OK == hr)
       {
         aggregatableProject = (IVsAggregatableProject)hierarchy;
         hr = aggregatableProject.GetAggregateProjectTypeGuids(out result);
@@ -327,7 +327,7 @@ namespace GalsaZa.WebDav.Server.Vsix3_7_1638
       serviceProvider = (Microsoft.VisualStudio.OLE.Interop.IServiceProvider)serviceProviderObject;
       result = serviceProvider.QueryService(ref SIDGuid, ref IIDGuid, out serviceIntPtr);
 
-      if(0 != result)
+      if(VSConstants.S_OK != result)
       {
         // A failing HRESULT is raised as an exception; the shell service is never returned null in
         // that case.
@@ -345,7 +345,7 @@ namespace GalsaZa.WebDav.Server.Vsix3_7_1638
     }
     public static string GetFullPath(Project project)
     {
-      string fullPath = ((object)project.Properties.Item("FullPath").Value).ToString();
+      string fullPath = project.Properties.Item("FullPath").Value.ToString();
 
       // For a .csproj the file name is appended to the folder; otherwise the folder is returned
       // with exactly one trailing backslash.

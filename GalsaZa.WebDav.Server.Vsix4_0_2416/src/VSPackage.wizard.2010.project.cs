@@ -12,7 +12,7 @@ using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 using EnvDTE;
 using EnvDTE80;
-using AnotherInterop = Microsoft.VisualStudio.OLE.Interop;
+using OleInterop = Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio.CommandBars;
 using VSLangProj;
 
@@ -203,7 +203,7 @@ namespace GalsaZa.WebDav.Server.Vsix4_0_2416
                     if (regkeyHklm == null)
                         installPath = null;
                     else if (ApplicationRegistryRoot.Name.IndexOf("14.0") != -1)
-                        installPath = ((string)regkeyHklm.GetValue("InstallPath")) + @"v4.0.2416\VSWizard14"; 
+                        installPath = (string)regkeyHklm.GetValue("InstallPath") + @"v4.0.2416\VSWizard14";
                     else
                         installPath = (string) regkeyHklm.GetValue("4.0.2416");
                 }
@@ -369,7 +369,7 @@ namespace GalsaZa.WebDav.Server.Vsix4_0_2416
             // If the project lookup fails, the type string stays empty.
             hr = sol.GetProjectOfUniqueName(proj.UniqueName, out hier);
 
-            if (hr == 0)
+            if (hr == Microsoft.VisualStudio.VSConstants.S_OK)
             {
                 aggrProj = (IVsAggregatableProject)hier;
                 hr = aggrProj.GetAggregateProjectTypeGuids(out projectTypeGuidsString);
@@ -410,7 +410,7 @@ namespace GalsaZa.WebDav.Server.Vsix4_0_2416
         private static object GetService(object serviceProviderObject, System.Guid guid)
         {
             object service = null;
-            AnotherInterop.IServiceProvider serviceProvider = null;
+            OleInterop.IServiceProvider serviceProvider = null;
             IntPtr serviceIntPtr;
             int hr = 0;
             Guid g = guid;
@@ -418,7 +418,7 @@ namespace GalsaZa.WebDav.Server.Vsix4_0_2416
             // QueryService.
             Guid SIDSVsShell = g;
 
-            serviceProvider = (AnotherInterop.IServiceProvider)serviceProviderObject;
+            serviceProvider = (OleInterop.IServiceProvider)serviceProviderObject;
             hr = serviceProvider.QueryService(ref g, ref SIDSVsShell, out serviceIntPtr);
 
             // If it failed, raise the matching exception.

@@ -358,7 +358,7 @@ namespace AlreLix.Windows.Forms.ActiveDirectory
 			// Example: allowed All with default LocalComputer leaves every type except the target
 			// computer here. Default locations are not checked against allowed ones, so a default
 			// location is offered even when it is not allowed.
-			Locations locations = (Locations)((int)this.allowedLocations & ~((int)this.defaultLocations));
+			Locations locations = this.allowedLocations & ~this.defaultLocations;
 			return DirectoryObjectPickerDialog.GetScope(locations);
 		}
 

@@ -39,7 +39,7 @@ namespace GalsaZa.WebDAV.Server.Wizard305200.Generator
             }
             // Class library style projects are checked by reference name, which is the assembly
             // file name without its extension.
-            if (project.Kind == "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}")
+            if (project.Kind == PrjKind.prjKindCSharpProject)
             {
                 VSProject vsProject = (VSProject)(project.Object);
                 foreach (VSLangProj.Reference reference in vsProject.References)
@@ -106,7 +106,7 @@ namespace GalsaZa.WebDAV.Server.Wizard305200.Generator
             }
             // Web application projects give the project file path, so its directory is taken and
             // the generated files must be added to the project explicitly below.
-            if (project.Kind == "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}")
+            if (project.Kind == PrjKind.prjKindCSharpProject)
             {
                 Params.OutputDir = Path.Combine(Path.GetDirectoryName(EnvDTEProjectExensions.GetFullPath(project)), "WebDAVServerImpl");
                 Params.LogPath = Path.Combine(Path.GetDirectoryName(EnvDTEProjectExensions.GetFullPath(project)), "App_Data\\WebDav\\Logs");
@@ -145,7 +145,7 @@ namespace GalsaZa.WebDAV.Server.Wizard305200.Generator
                 vsWebSite.Refresh();
             }
 
-            if (project.Kind == "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}")
+            if (project.Kind == PrjKind.prjKindCSharpProject)
             {
                 logMessage("Adding references to GalsaZa.WebDAV.Server.dll");
                 VSLangProj.VSProject vsProject = (VSProject)(project.Object);

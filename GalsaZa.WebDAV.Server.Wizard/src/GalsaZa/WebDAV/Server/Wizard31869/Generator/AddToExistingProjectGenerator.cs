@@ -40,7 +40,7 @@ namespace GalsaZa.WebDAV.Server.Wizard31869.Generator
 				}
 			}
 
-			if (project.Kind == "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}")
+			if (project.Kind == PrjKind.prjKindCSharpProject)
 			{
 				VSProject vsProj = (VSProject)project.Object;
 				foreach (Reference refItem in vsProj.References)
@@ -102,7 +102,7 @@ namespace GalsaZa.WebDAV.Server.Wizard31869.Generator
 				Params.LogPath = Path.Combine(project.GetFullPath(), "App_Data\\WebDav\\Logs");
 			}
 
-			if (project.Kind == "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}")
+			if (project.Kind == PrjKind.prjKindCSharpProject)
 			{
 				Params.OutputDir = Path.Combine(Path.GetDirectoryName(project.GetFullPath()), "WebDAVServerImpl");
 				Params.LogPath = Path.Combine(Path.GetDirectoryName(project.GetFullPath()), "App_Data\\WebDav\\Logs");
@@ -177,7 +177,7 @@ namespace GalsaZa.WebDAV.Server.Wizard31869.Generator
 				webSite.Refresh();
 			}
 
-			if (project.Kind == "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}")
+			if (project.Kind == PrjKind.prjKindCSharpProject)
 			{
 				logMessage("Adding references to GalsaZa.WebDAV.Server.dll");
 				VSProject proj = (VSProject)project.Object;
