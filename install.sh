@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
-# Lays out an install from the build, as the packages, 001 and the wizard's Config expect it
-# (../shared/PLAN.md, "Install layout"), and writes its registry values into Mono's registry:
+# Lays out an install from the build, as the packages, 001 and the wizard's Config expect it, and
+# writes its registry values into Mono's registry:
 #   <root>/VSWizard/bin            the wizard assembly (and SetGalsaZaWebDAVServerLicense.exe)
 #   <root>/Server/bin/.Net 4.0     the engine (its stand-in)
 #   <root>/VSWizardSampleModel     the sample model
